@@ -57,14 +57,11 @@ namespace TALDAVEL.Framework.VCT.Entity
                 // table-structure section.
                 while ((strline = sr.ReadLine()) != null)
                 {
-                    // Upper-casing happens here, so the FEATURECODEBEGIN line is also skipped by
-                    // the entity parser. No: it contains no comma, so Split yields a single part
-                    // and parsing throws. This depends on the begin flag being set on that same
-                    // line.
                     strline = strline.ToUpper();
                     if (strline == "FEATURECODEBEGIN")
                     {
                         begin = true;
+                        continue;
                     }
                     else if (strline == "FEATURECODEEND")
                     {
@@ -110,6 +107,7 @@ namespace TALDAVEL.Framework.VCT.Entity
                     if (strline == "FEATURECODEBEGIN")
                     {
                         begin = true;
+                        continue;
                     }
                     else if (strline == "FEATURECODEEND")
                     {
@@ -185,6 +183,7 @@ namespace TALDAVEL.Framework.VCT.Entity
                     if (strline == "TABLESTRUCTUREBEGIN")
                     {
                         begin = true;
+                        continue;
                     }
                     else if (strline == "TABLESTRUCTUREEND")
                     {

@@ -2111,6 +2111,86 @@ namespace TALDAVEL.Framework.VCT.Helper
 
         }
 
+        //创建要素类（注记类的参考比例尺为mapscale）
+        private void CreateFeatureClassToMdb(IWorkspace pWorkspace, VctTableStructureEntity vctTableStructureEntity, VctFeatureCodeEntity featureCodeEntity, string prj, double mapscale, IFeatureDataset featureDataset)
+        {
+            try
+            {
+                //没有表结构的要素类不创建
+                if (vctTableStructureEntity == null)
+                {
+                    return;
+                }
+
+                //OBJECTID、SHAPE及属性字段
+                IFields fields = new FieldsClass();
+                IFieldsEdit fieldsEdit = (IFieldsEdit)fields;
+
+                IField oidField = new FieldClass();
+                IFieldEdit oidFieldEdit = (IFieldEdit)oidField;
+                oidFieldEdit.Name = "OBJECTID";
+                oidFieldEdit.Type = esriFieldType.esriFieldTypeOID;
+                fieldsEdit.AddField(oidField);
+
+                IGeometryDef geometryDef = new GeometryDefClass();
+                IGeometryDefEdit geometryDefEdit = (IGeometryDefEdit)geometryDef;
+                switch (featureCodeEntity.GeoType)
+                {
+                    case GeoTypeEnum.POINT:
+                        geometryDefEdit.GeometryType_2 = esriGeometryType.esriGeometryPoint;
+                        break;
+                    case GeoTypeEnum.LINE:
+                        geometryDefEdit.GeometryType_2 = esriGeometryType.esriGeometryPolyline;
+                        break;
+                    default:
+                        geometryDefEdit.GeometryType_2 = esriGeometryType.esriGeometryPolygon;
+                        break;
+                }
+                geometryDefEdit.SpatialReference_2 = GetSpatialReference(prj, pWorkspace);
+
+                IField shapeField = new FieldClass();
+                IFieldEdit shapeFieldEdit = (IFieldEdit)shapeField;
+                shapeFieldEdit.Name = "SHAPE";
+                shapeFieldEdit.Type = esriFieldType.esriFieldTypeGeometry;
+                shapeFieldEdit.GeometryDef_2 = geometryDef;
+                fieldsEdit.AddField(shapeField);
+
+                SetField(ref fields, vctTableStructureEntity);
+
+                IFieldChecker fieldchecker = new FieldCheckerClass();
+                IEnumFieldError fldErr = null;
+                IFields validatedFields = null;
+
+                fieldchecker.ValidateWorkspace = pWorkspace;
+                fieldchecker.Validate(fields, out fldErr, out validatedFields);
+
+                UID pCLSID = new UIDClass();
+                if (featureCodeEntity.GeoType == GeoTypeEnum.ANNOTATION)
+                {
+                    pCLSID.Value = "esriCarto.AnnotationFeature";
+                    UID pEXTCLSID = new UIDClass();
+                    pEXTCLSID.Value = "esriCarto.AnnotationFeatureClassExtension";
+
+                    IGraphicsLayerScale graphicsLayerScale = new GraphicsLayerScaleClass();
+                    graphicsLayerScale.ReferenceScale = mapscale;
+                    graphicsLayerScale.Units = esriUnits.esriMeters;
+
+                    IFeatureWorkspaceAnno featureWorkspaceAnno = pWorkspace as IFeatureWorkspaceAnno;
+                    featureWorkspaceAnno.CreateAnnotationClass(featureCodeEntity.TCMC, validatedFields, pCLSID, pEXTCLSID, "SHAPE", "", featureDataset, null, null, graphicsLayerScale, null, true, false, false);
+                }
+                else
+                {
+                    pCLSID.Value = "esriGeoDatabase.Feature";
+                    featureDataset.CreateFeatureClass(featureCodeEntity.TCMC, validatedFields, pCLSID, null, esriFeatureType.esriFTSimple, "SHAPE", "");
+                }
+            }
+            catch (System.Exception ex)
+            {
+
+                throw (ex);
+            }
+        }
+
         /// <summary>
         /// 设置字段
         /// </summary>

@@ -519,7 +519,7 @@ namespace TALDAVEL.Framework.VCT.Helper
         {
             // The name comes from the attribute table names. The resolved path must stay inside
             // the index folder, or the write is refused.
-            string idxfilepath = string.Format(@"{0}\{1}.idx", idxdirectory, idxfilename);
+            string idxfilepath = Path.Combine(idxdirectory, idxfilename + ".idx");
             string fulldirectory = Path.GetFullPath(idxdirectory).TrimEnd(Path.DirectorySeparatorChar, Path.AltDirectorySeparatorChar) + Path.DirectorySeparatorChar;
             string fullidxfilepath = Path.GetFullPath(idxfilepath);
             if (!fullidxfilepath.StartsWith(fulldirectory, StringComparison.OrdinalIgnoreCase))
