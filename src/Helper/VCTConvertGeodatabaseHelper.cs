@@ -483,7 +483,7 @@ namespace TALDAVEL.Framework.VCT.Helper
                     if (!string.IsNullOrEmpty(ColumnValueArry[i]))
                     {
 
-                        string varbinpath = VarBinFileCoby(vctdata.TableStructureList[i].TableName, ColumnValueArry[i]);
+                        string varbinpath = VarBinFileCoby(vctdata.TableStructureList.First(x => x.Columns == ColumnNameList).TableName, ColumnValueArry[i]);
                         pRowBuff.set_Value(Index, varbinpath);
 
                     }
