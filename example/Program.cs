@@ -36,7 +36,7 @@ namespace TALDAVEL.Framework.VCT.Example
                 data.VctHead.XZQDM = args[4];
                 data.VctHead.DK = float.Parse(args[5], CultureInfo.InvariantCulture);
                 MDBToVCTHelper helper = new MDBToVCTHelper();
-                helper.RootPath = args[3];
+                helper.RootPath = Directory.CreateDirectory(args[3]).FullName;
                 helper.MaxBSM = 1;
                 Console.WriteLine(helper.MDBToVCT(args[1], data, args.Length == 7 ? args[6] : null));
                 return 0;

@@ -18,8 +18,10 @@ namespace TALDAVEL.Framework.VCT.Tests
             Assert.Equal("117,1,39500000,0,3,39", data.VctHead.Parameters);
             Assert.Equal("10000", data.VctHead.MapScale);
             Assert.Equal(",", data.VctHead.Separator);
+            Assert.Equal("高斯-克吕格投影", data.VctHead.Projection);
 
             Assert.Equal(new[] { "1000110408", "1000600200", "2001010100", "2001010200" }, data.FeatureCodeTypeList.Select(x => x.Code));
+            Assert.Equal(new[] { "界址控制点", "行政区界线", "地类图斑", "地类图斑注记" }, data.FeatureCodeTypeList.Select(x => x.Name));
             Assert.Equal(new[] { GeoTypeEnum.POINT, GeoTypeEnum.LINE, GeoTypeEnum.POLYGON, GeoTypeEnum.ANNOTATION }, data.FeatureCodeTypeList.Select(x => x.GeoType));
             Assert.Equal(new[] { "JZKZD", "XZQJX", "DLTB", "ZJ" }, data.FeatureCodeTypeList.Select(x => x.AttributeTableName));
             Assert.Equal(new[] { "JZKZD", "XZQJX", "DLTB", "ZJ" }, data.FeatureCodeTypeList.Select(x => x.TCMC));

@@ -135,7 +135,7 @@ namespace TALDAVEL.Framework.VCT.Entity
             // must pass it on to the feature-code and table-structure readers in file order.
             try
             {
-                StreamReader sr = new StreamReader(vctfilepath, Encoding.Default);
+                StreamReader sr = new StreamReader(vctfilepath, Encoding.GetEncoding("gb2312"));
                 bool start = false;
                 //判断头部是否开始
                 string strline = string.Empty;

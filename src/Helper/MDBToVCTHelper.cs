@@ -205,12 +205,11 @@ namespace TALDAVEL.Framework.VCT.Helper
                 // Each table's rows were buffered in <table>.txt by the geometry or plain-table
                 // writers. They are concatenated here in table-structure order. A table that none
                 // of those writers created would make this StreamReader throw. The files are
-                // written as GB2312 and read back with Encoding.Default, so the two agree only
-                // where the system code page is GB2312.
+                // written and read back as GB2312.
                 for (int i = 0; i < vctdata.TableStructureList.Count; i++)
                 {
                     string txtpath = tempsavepath + "\\" + vctdata.TableStructureList[i].TableName + ".txt";
-                    StreamReader sr = new StreamReader(txtpath, Encoding.Default);
+                    StreamReader sr = new StreamReader(txtpath, Encoding.GetEncoding("gb2312"));
                     String line = string.Empty;
                     while ((line = sr.ReadLine()) != null)
                     {
@@ -224,14 +223,14 @@ namespace TALDAVEL.Framework.VCT.Helper
 
 
 
-                StreamReader vctvarcharsr = new StreamReader(vctvarcharpath, Encoding.Default);
+                StreamReader vctvarcharsr = new StreamReader(vctvarcharpath, Encoding.GetEncoding("gb2312"));
                 String vctvarcharline = string.Empty;
                 while ((vctvarcharline = vctvarcharsr.ReadLine()) != null)
                 {
                     outsw.WriteLine(vctvarcharline);
                 }
 
-                StreamReader styleline = new StreamReader(styletxtpath, Encoding.Default);
+                StreamReader styleline = new StreamReader(styletxtpath, Encoding.GetEncoding("gb2312"));
                 String stylelineline = string.Empty;
                 while ((stylelineline = styleline.ReadLine()) != null)
                 {
@@ -824,7 +823,7 @@ namespace TALDAVEL.Framework.VCT.Helper
             outsw.WriteLine("LineEnd");
             outsw.WriteLine("PolygonBegin");
 
-            StreamReader polygonline = new StreamReader(polygonpath, Encoding.Default);
+            StreamReader polygonline = new StreamReader(polygonpath, Encoding.GetEncoding("gb2312"));
             String polygonlineline = string.Empty;
             while ((polygonlineline = polygonline.ReadLine()) != null)
             {
@@ -1353,7 +1352,7 @@ namespace TALDAVEL.Framework.VCT.Helper
                 }
                 IFeatureClass unionFeatureClass = pOutFeatureWorkSpace.OpenFeatureClass(unionname);
                 FeatureToLine(unionFeatureClass, pOutFeatureWorkSpace, layername);
-                Marshal.ReleaseComObject(unionFeatureClass);
+                if (Marshal.IsComObject(unionFeatureClass)) Marshal.ReleaseComObject(unionFeatureClass);
                 return true;
             }
             catch (Exception ex)
