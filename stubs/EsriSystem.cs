@@ -8,7 +8,6 @@ namespace ESRI.ArcGIS.esriSystem
     public interface IPropertySet
     {
         void SetProperty(string Name, object Value);
-        object GetProperty(string Name);
     }
 
     /// <summary>Named values, looked up without regard to case.</summary>
@@ -18,7 +17,7 @@ namespace ESRI.ArcGIS.esriSystem
 
         public void SetProperty(string Name, object Value) { values[Name.Trim()] = Value; }
 
-        public object GetProperty(string Name)
+        internal object GetProperty(string Name)
         {
             object value;
             if (!values.TryGetValue(Name, out value))

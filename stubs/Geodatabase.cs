@@ -37,9 +37,6 @@ namespace ESRI.ArcGIS.Geodatabase
     {
         string Name { get; }
         esriFieldType Type { get; }
-        int Length { get; }
-        int Precision { get; }
-        IGeometryDef GeometryDef { get; }
     }
 
     public interface IFieldEdit
@@ -70,11 +67,7 @@ namespace ESRI.ArcGIS.Geodatabase
         }
     }
 
-    public interface IGeometryDef
-    {
-        esriGeometryType GeometryType { get; }
-        ISpatialReference SpatialReference { get; }
-    }
+    public interface IGeometryDef { }
 
     public interface IGeometryDefEdit
     {
@@ -92,7 +85,6 @@ namespace ESRI.ArcGIS.Geodatabase
 
     public interface IFields
     {
-        int FieldCount { get; }
         IField get_Field(int Index);
         int FindField(string Name);
     }
@@ -107,7 +99,7 @@ namespace ESRI.ArcGIS.Geodatabase
     {
         internal readonly List<FieldClass> List = new List<FieldClass>();
 
-        public int FieldCount { get { return List.Count; } }
+        internal int FieldCount { get { return List.Count; } }
         public IField get_Field(int Index) { return List[Index]; }
         public int FindField(string Name) { return List.FindIndex(f => string.Equals(f.Name, Name, StringComparison.OrdinalIgnoreCase)); }
         public void AddField(IField Field) { List.Add((FieldClass)Field); }
@@ -225,7 +217,6 @@ namespace ESRI.ArcGIS.Geodatabase
 
     public interface IFeatureCursor
     {
-        IFields Fields { get; }
         object InsertFeature(IFeatureBuffer buffer);
         IFeature NextFeature();
         void UpdateFeature(IFeature Object);
@@ -234,7 +225,6 @@ namespace ESRI.ArcGIS.Geodatabase
 
     public interface ITable
     {
-        IFields Fields { get; }
         ICursor Insert(bool useBuffering);
         IRowBuffer CreateRowBuffer();
         ICursor Search(IQueryFilter QueryFilter, bool Recycling);
@@ -252,7 +242,7 @@ namespace ESRI.ArcGIS.Geodatabase
         IFeatureCursor Update(IQueryFilter filter, bool Recycling);
     }
 
-    public class FeatureDatasetClass : IFeatureDataset
+    internal class FeatureDatasetClass : IFeatureDataset
     {
         internal Workspace Workspace;
 
@@ -265,7 +255,7 @@ namespace ESRI.ArcGIS.Geodatabase
     }
 
     /// <summary>A table or feature class of the store.</summary>
-    public class TableClass : ITable, IFeatureClass, IGeoDataset
+    internal class TableClass : ITable, IFeatureClass, IGeoDataset
     {
         internal readonly Workspace Workspace;
         internal readonly TableData Data;
@@ -310,7 +300,7 @@ namespace ESRI.ArcGIS.Geodatabase
     /// A row buffer, a row or a feature. Values are converted to the field's type when set; an
     /// annotation feature keeps its text element in the ELEMENT field.
     /// </summary>
-    public class RowClass : IRow, IFeature, IFeatureBuffer, IAnnotationFeature, IAnnotationFeature2
+    internal class RowClass : IRow, IFeature, IFeatureBuffer, IAnnotationFeature, IAnnotationFeature2
     {
         internal readonly TableData Table;
         internal readonly object[] Values;
@@ -353,7 +343,7 @@ namespace ESRI.ArcGIS.Geodatabase
     }
 
     /// <summary>Insert, search and update cursor over one table.</summary>
-    public class CursorClass : ICursor, IFeatureCursor
+    internal class CursorClass : ICursor, IFeatureCursor
     {
         private readonly Workspace workspace;
         private readonly TableData table;

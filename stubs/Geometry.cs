@@ -44,8 +44,8 @@ namespace ESRI.ArcGIS.Geometry
 
     public interface IPoint : IGeometry
     {
-        double X { get; set; }
-        double Y { get; set; }
+        double X { get; }
+        double Y { get; }
     }
 
     public interface IPolyline : IGeometry { }
@@ -64,7 +64,7 @@ namespace ESRI.ArcGIS.Geometry
         IPoint LabelPoint { get; }
     }
 
-    public interface IEnvelope : IGeometry
+    public interface IEnvelope
     {
         double XMin { get; }
         double YMin { get; }
@@ -156,7 +156,7 @@ namespace ESRI.ArcGIS.Geometry
         }
     }
 
-    public class PointClass : GeometryBase, IPoint
+    internal class PointClass : GeometryBase, IPoint
     {
         private double x = double.NaN;
         private double y = double.NaN;
@@ -174,7 +174,7 @@ namespace ESRI.ArcGIS.Geometry
         }
     }
 
-    public class PolylineClass : GeometryBase, IPolyline
+    internal class PolylineClass : GeometryBase, IPolyline
     {
         internal readonly List<Nts.Coordinate[]> Paths = new List<Nts.Coordinate[]>();
 
@@ -321,13 +321,12 @@ namespace ESRI.ArcGIS.Geometry
     }
 
     /// <summary>An empty envelope has NaN bounds, so every comparison with them is false.</summary>
-    public class EnvelopeClass : IEnvelope
+    internal class EnvelopeClass : IEnvelope
     {
         public double XMin { get; internal set; } = double.NaN;
         public double YMin { get; internal set; } = double.NaN;
         public double XMax { get; internal set; } = double.NaN;
         public double YMax { get; internal set; } = double.NaN;
-        public esriGeometryType GeometryType { get { return esriGeometryType.esriGeometryEnvelope; } }
         public bool IsEmpty { get { return double.IsNaN(XMin); } }
 
         internal static EnvelopeClass Of(IEnumerable<IGeometry> shapes)

@@ -20,7 +20,7 @@ namespace ESRI.ArcGIS.Geoprocessing
         esriJobStatus Status { get; }
     }
 
-    public class GeoProcessorResultClass : IGeoProcessorResult
+    internal class GeoProcessorResultClass : IGeoProcessorResult
     {
         public esriJobStatus Status { get; internal set; }
     }
@@ -28,10 +28,7 @@ namespace ESRI.ArcGIS.Geoprocessing
 
 namespace ESRI.ArcGIS.Geoprocessor
 {
-    public interface IGPProcess
-    {
-        string ToolName { get; }
-    }
+    public interface IGPProcess { }
 
     /// <summary>Runs a tool; a failing tool gives a failed result and says why in its messages.</summary>
     public class Geoprocessor
@@ -47,7 +44,7 @@ namespace ESRI.ArcGIS.Geoprocessor
         public object Execute(IGPProcess process, ITrackCancel trackCancel)
         {
             messages.Clear();
-            messages.Add("Executing: " + process.ToolName);
+            messages.Add("Executing: " + process.GetType().Name);
             try
             {
                 if (process is DataManagementTools.PolygonToLine)
@@ -62,7 +59,7 @@ namespace ESRI.ArcGIS.Geoprocessor
             catch (Exception ex)
             {
                 messages.Add("ERROR: " + ex.Message);
-                messages.Add("Failed to execute (" + process.ToolName + ").");
+                messages.Add("Failed to execute (" + process.GetType().Name + ").");
                 return new GeoProcessorResultClass { Status = esriJobStatus.esriJobFailed };
             }
         }
@@ -232,14 +229,12 @@ namespace ESRI.ArcGIS.DataManagementTools
     {
         public object in_features { get; set; }
         public object out_feature_class { get; set; }
-        public string ToolName { get { return "PolygonToLine"; } }
     }
 
     public class RepairGeometry : IGPProcess
     {
         public object in_features { get; set; }
         public object out_feature_class { get; set; }
-        public string ToolName { get { return "RepairGeometry"; } }
     }
 }
 
@@ -252,6 +247,5 @@ namespace ESRI.ArcGIS.AnalysisTools
         public object in_features { get; set; }
         public object join_attributes { get; set; }
         public object out_feature_class { get; set; }
-        public string ToolName { get { return "Union"; } }
     }
 }

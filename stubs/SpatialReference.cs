@@ -52,7 +52,7 @@ namespace ESRI.ArcGIS.Geometry
         }
     }
 
-    public class ProjectedCoordinateSystemClass : IProjectedCoordinateSystem, IControlPrecision2, ISpatialReferenceResolution, ISpatialReferenceTolerance, IESRISpatialReferenceGEN2
+    internal class ProjectedCoordinateSystemClass : IProjectedCoordinateSystem, IControlPrecision2, ISpatialReferenceResolution, ISpatialReferenceTolerance, IESRISpatialReferenceGEN2
     {
         public string Text { get; set; }
         public int FactoryCode { get; set; }

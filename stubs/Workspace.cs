@@ -124,13 +124,13 @@ namespace ESRI.ArcGIS.Geodatabase
         }
     }
 
-    public class WorkspacePropertyClass : IWorkspaceProperty
+    internal class WorkspacePropertyClass : IWorkspaceProperty
     {
         public bool IsSupported { get; internal set; }
         public object PropertyValue { get; internal set; }
     }
 
-    public class WorkspaceNameClass : IWorkspaceName, IName
+    internal class WorkspaceNameClass : IWorkspaceName, IName
     {
         public string PathName { get; internal set; }
 
@@ -271,7 +271,7 @@ namespace ESRI.ArcGIS.Geodatabase
                     ["Type"] = f.Type.ToString(),
                     ["Length"] = f.Length,
                     ["Precision"] = f.Precision,
-                    ["GeometryType"] = f.GeometryDef == null ? null : f.GeometryDef.GeometryType.ToString()
+                    ["GeometryType"] = f.GeometryDef == null ? null : ((GeometryDefClass)f.GeometryDef).GeometryType.ToString()
                 }).ToArray()),
                 ["Rows"] = new JsonArray(table.Rows.Select(r => (JsonNode)new JsonArray(r.Select(ValueToJson).ToArray())).ToArray())
             };
@@ -447,7 +447,7 @@ namespace ESRI.ArcGIS.Geodatabase
             if (kind != TableKind.Table)
             {
                 FieldClass shape = table.Fields.List.First(f => f.Type == esriFieldType.esriFieldTypeGeometry);
-                table.SpatialReference = (shape.GeometryDef == null ? null : shape.GeometryDef.SpatialReference) as ProjectedCoordinateSystemClass;
+                table.SpatialReference = (shape.GeometryDef == null ? null : ((GeometryDefClass)shape.GeometryDef).SpatialReference) as ProjectedCoordinateSystemClass;
                 if (table.SpatialReference == null && dataset != null)
                     datasets.TryGetValue(dataset, out table.SpatialReference);
             }
@@ -556,7 +556,7 @@ namespace ESRI.ArcGIS.DataSourcesGDB
     {
         public IWorkspaceName Create(string path, string Name, IPropertySet ConnectionProperties, int hWnd) { return Workspace.CreateNew(path, Name, false); }
         public IWorkspace OpenFromFile(string fileName, int hWnd) { return Workspace.OpenPath(fileName); }
-        public IWorkspace Open(IPropertySet ConnectionProperties, int hWnd) { return Workspace.OpenPath((string)ConnectionProperties.GetProperty("DATABASE")); }
+        public IWorkspace Open(IPropertySet ConnectionProperties, int hWnd) { return Workspace.OpenPath((string)((PropertySetClass)ConnectionProperties).GetProperty("DATABASE")); }
     }
 
     /// <summary>A file geodatabase: the .gdb path is a folder.</summary>
@@ -564,7 +564,7 @@ namespace ESRI.ArcGIS.DataSourcesGDB
     {
         public IWorkspaceName Create(string path, string Name, IPropertySet ConnectionProperties, int hWnd) { return Workspace.CreateNew(path, Name, true); }
         public IWorkspace OpenFromFile(string fileName, int hWnd) { return Workspace.OpenPath(fileName); }
-        public IWorkspace Open(IPropertySet ConnectionProperties, int hWnd) { return Workspace.OpenPath((string)ConnectionProperties.GetProperty("DATABASE")); }
+        public IWorkspace Open(IPropertySet ConnectionProperties, int hWnd) { return Workspace.OpenPath((string)((PropertySetClass)ConnectionProperties).GetProperty("DATABASE")); }
     }
 
     /// <summary>
@@ -575,6 +575,6 @@ namespace ESRI.ArcGIS.DataSourcesGDB
     {
         public IWorkspaceName Create(string path, string Name, IPropertySet ConnectionProperties, int hWnd) { throw new NotSupportedException("An enterprise geodatabase is not created from here."); }
         public IWorkspace OpenFromFile(string fileName, int hWnd) { return Workspace.OpenPath(fileName); }
-        public IWorkspace Open(IPropertySet ConnectionProperties, int hWnd) { return Workspace.OpenPath((string)ConnectionProperties.GetProperty("DATABASE")); }
+        public IWorkspace Open(IPropertySet ConnectionProperties, int hWnd) { return Workspace.OpenPath((string)((PropertySetClass)ConnectionProperties).GetProperty("DATABASE")); }
     }
 }

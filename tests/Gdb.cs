@@ -20,7 +20,16 @@ namespace TALDAVEL.Framework.VCT.Tests
 
         public static IFeatureWorkspace Open(string path)
         {
-            return (IFeatureWorkspace)new FileGDBWorkspaceFactoryClass().OpenFromFile(path, 0);
+            IWorkspaceFactory factory = path.EndsWith(".mdb") ? new AccessWorkspaceFactoryClass() : (IWorkspaceFactory)new FileGDBWorkspaceFactoryClass();
+            return (IFeatureWorkspace)factory.OpenFromFile(path, 0);
+        }
+
+        /// <summary>Imports a VCT into a new personal geodatabase and gives its path.</summary>
+        public static string ImportMdb(string vct)
+        {
+            VCTConvertGeodatabaseHelper helper = new VCTConvertGeodatabaseHelper();
+            helper.RootPath = TestData.NewFolder();
+            return helper.VCTConvertGeodatabse(vct, 0);
         }
 
         public static List<IFeature> Features(IFeatureWorkspace workspace, string name)

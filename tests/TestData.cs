@@ -1,6 +1,10 @@
 using System;
 using System.IO;
 using System.Text;
+using Xunit;
+
+// The library logs to one file per day and MDBToVCT works in the program's folder: one test at a time.
+[assembly: CollectionBehavior(DisableTestParallelization = true)]
 
 namespace TALDAVEL.Framework.VCT.Tests
 {
