@@ -1,6 +1,8 @@
 using System;
 using System.IO;
+using System.Runtime.CompilerServices;
 using System.Text;
+using TALDAVEL.Framework.VCT.Helper;
 using Xunit;
 
 // The library logs to one file per day and MDBToVCT works in the program's folder: one test at a time.
@@ -13,7 +15,8 @@ namespace TALDAVEL.Framework.VCT.Tests
     {
         static TestData()
         {
-            Encoding.RegisterProvider(CodePagesEncodingProvider.Instance);
+            // GB2312 is the library's to register, when it loads.
+            RuntimeHelpers.RunModuleConstructor(typeof(VCTIndexHelper).Module.ModuleHandle);
         }
 
         public static Encoding GB2312 { get { return Encoding.GetEncoding("gb2312"); } }
