@@ -374,7 +374,7 @@ namespace ESRI.ArcGIS.Geodatabase
             if (!update)
                 throw new InvalidOperationException("Not an update cursor.");
             RowClass row = (RowClass)Object;
-            workspace.Update(table, row.Source, row.Values);
+            workspace.Update(row.Source, row.Values);
         }
 
         public void Flush() { workspace.SaveIfIdle(); }

@@ -163,7 +163,7 @@ namespace ESRI.ArcGIS.Geoprocessor
                 if (shape != null && !shape.get_IsSimpleEx(out reason))
                 {
                     shape.Simplify();
-                    input.Workspace.Update(input.Data, row, row.Select((v, i) => i == shapeIndex ? shape : v).ToArray());
+                    input.Workspace.Update(row, row.Select((v, i) => i == shapeIndex ? shape : v).ToArray());
                 }
             }
             input.Workspace.SaveIfIdle();
@@ -203,13 +203,15 @@ namespace ESRI.ArcGIS.Geoprocessor
             {
                 Nts.Point inside = piece.InteriorPoint;
                 List<object> values = new List<object>();
+                bool covered = false;
                 for (int i = 0; i < inputs.Count; i++)
                 {
                     Tuple<int, Nts.Geometry, object[]> owner = polygons[i].FirstOrDefault(p => p.Item2.Contains(inside));
+                    covered |= owner != null;
                     values.Add(owner == null ? -1 : owner.Item1);
                     values.AddRange(sources[i].Select(j => owner == null ? DBNull.Value : owner.Item3[j]));
                 }
-                if (values.Where((v, k) => v is int && (int)v >= 0 && fields[k].Name.StartsWith("FID_")).Any())
+                if (covered)
                 {
                     PolygonClass shape = (PolygonClass)GeometryBase.FromNts(piece);
                     shape.Simplify();

@@ -203,6 +203,12 @@ namespace ESRI.ArcGIS.Geodatabase
         /// Splits "workspace\dataset\name" or "workspace\name", joined with backslashes, into the
         /// open workspace and the dataset and table names.
         /// </summary>
+        /// <summary>The store that a connection's DATABASE property names.</summary>
+        internal static Workspace OpenConnection(IPropertySet connectionProperties)
+        {
+            return OpenPath((string)((PropertySetClass)connectionProperties).GetProperty("DATABASE"));
+        }
+
         internal static Workspace Resolve(string catalogPath, out string dataset, out string name)
         {
             string[] parts = catalogPath.Split('\\');
@@ -492,7 +498,7 @@ namespace ESRI.ArcGIS.Geodatabase
             return oid;
         }
 
-        internal void Update(TableData table, object[] stored, object[] values)
+        internal void Update(object[] stored, object[] values)
         {
             Array.Copy(values, stored, stored.Length);
             dirty = true;
@@ -556,7 +562,7 @@ namespace ESRI.ArcGIS.DataSourcesGDB
     {
         public IWorkspaceName Create(string path, string Name, IPropertySet ConnectionProperties, int hWnd) { return Workspace.CreateNew(path, Name, false); }
         public IWorkspace OpenFromFile(string fileName, int hWnd) { return Workspace.OpenPath(fileName); }
-        public IWorkspace Open(IPropertySet ConnectionProperties, int hWnd) { return Workspace.OpenPath((string)((PropertySetClass)ConnectionProperties).GetProperty("DATABASE")); }
+        public IWorkspace Open(IPropertySet ConnectionProperties, int hWnd) { return Workspace.OpenConnection(ConnectionProperties); }
     }
 
     /// <summary>A file geodatabase: the .gdb path is a folder.</summary>
@@ -564,7 +570,7 @@ namespace ESRI.ArcGIS.DataSourcesGDB
     {
         public IWorkspaceName Create(string path, string Name, IPropertySet ConnectionProperties, int hWnd) { return Workspace.CreateNew(path, Name, true); }
         public IWorkspace OpenFromFile(string fileName, int hWnd) { return Workspace.OpenPath(fileName); }
-        public IWorkspace Open(IPropertySet ConnectionProperties, int hWnd) { return Workspace.OpenPath((string)((PropertySetClass)ConnectionProperties).GetProperty("DATABASE")); }
+        public IWorkspace Open(IPropertySet ConnectionProperties, int hWnd) { return Workspace.OpenConnection(ConnectionProperties); }
     }
 
     /// <summary>
@@ -575,6 +581,6 @@ namespace ESRI.ArcGIS.DataSourcesGDB
     {
         public IWorkspaceName Create(string path, string Name, IPropertySet ConnectionProperties, int hWnd) { throw new NotSupportedException("An enterprise geodatabase is not created from here."); }
         public IWorkspace OpenFromFile(string fileName, int hWnd) { return Workspace.OpenPath(fileName); }
-        public IWorkspace Open(IPropertySet ConnectionProperties, int hWnd) { return Workspace.OpenPath((string)((PropertySetClass)ConnectionProperties).GetProperty("DATABASE")); }
+        public IWorkspace Open(IPropertySet ConnectionProperties, int hWnd) { return Workspace.OpenConnection(ConnectionProperties); }
     }
 }

@@ -53,7 +53,7 @@ namespace TALDAVEL.Framework.VCT.Tests
         public void ExportsAPersonalGeodatabaseThatImportsBackTheSame()
         {
             string template = TestData.Vct(text => text.Replace("011,水田", "011,水田&旱地"));
-            string vct = Export(Gdb.ImportMdb(template), template, maxBsm: 100);
+            string vct = Export(Gdb.Import(template), template, maxBsm: 100);
             string[] lines = TestData.Lines(vct);
 
             VctHeadEntity head = new VCTFileConvertHelper().GetVctVectorData(vct, false).VctHead;
@@ -91,7 +91,7 @@ namespace TALDAVEL.Framework.VCT.Tests
             Assert.Equal(100, ids.Min());
             Assert.Equal(ids.Count, ids.Distinct().Count());
 
-            IFeatureWorkspace again = Gdb.OpenCopy(Gdb.ImportMdb(vct));
+            IFeatureWorkspace again = Gdb.OpenCopy(Gdb.Import(vct));
             List<IFeature> shapes = Gdb.Features(again, "DLTB");
             Assert.Equal(new[] { 10000.0, 10000, 30000 }, shapes.Select(f => ((IArea)f.Shape).Area));
             Assert.Equal(new uint[] { 1, 1, 2 }, shapes.Select(f => Gdb.Wkb(f.Shape).Polygon.numRings));
@@ -109,7 +109,7 @@ namespace TALDAVEL.Framework.VCT.Tests
         public void NamesTheFileFromTheRegionCode(string xzqdm, string ffh, string code)
         {
             string template = TestData.Vct();
-            string vct = Export(Gdb.ImportMdb(template), template, xzqdm, ffh);
+            string vct = Export(Gdb.Import(template), template, xzqdm, ffh);
             Assert.Equal("2001G" + DateTime.Now.ToString("yyyy") + code + ".VCT", Path.GetFileName(vct));
         }
 
@@ -117,7 +117,7 @@ namespace TALDAVEL.Framework.VCT.Tests
         public void AColumnMissingFromTheGeodatabaseKeepsItsSeparator()
         {
             string template = TestData.Vct();
-            string mdb = Gdb.ImportMdb(template);
+            string mdb = Gdb.Import(template);
             string wider = TestData.Vct(text => text.Replace("DLTB,7", "DLTB,8").Replace("DLBM,Char,5", "DLBM,Char,5\r\nKCXS,Float,5,4"));
             string[] lines = TestData.Lines(Export(mdb, wider));
             string dltb = lines[Array.IndexOf(lines, "DLTB", Array.IndexOf(lines, "AttributeBegin")) + 1];
@@ -152,7 +152,7 @@ namespace TALDAVEL.Framework.VCT.Tests
             for (int k = 0; k < 9; k++)
                 squares.Add(new double[] { 100 * k, 100, 100 * (k + 1), 200 });
             string vct = VctOfSquares(squares);
-            string exported = Export(Gdb.ImportMdb(vct), vct);
+            string exported = Export(Gdb.Import(vct), vct);
             List<List<string>> polygons = Records(Section(TestData.Lines(exported), "PolygonBegin", "PolygonEnd"));
 
             List<string> big = polygons[0];
@@ -161,7 +161,7 @@ namespace TALDAVEL.Framework.VCT.Tests
             Assert.Equal(2, big[8].Split(',').Length);
             Assert.All(polygons.Skip(1), p => Assert.Equal(p[6], p[7].Split(',').Length.ToString()));
 
-            List<IFeature> again = Gdb.Features(Gdb.OpenCopy(Gdb.ImportMdb(exported)), "DLTB");
+            List<IFeature> again = Gdb.Features(Gdb.OpenCopy(Gdb.Import(exported)), "DLTB");
             Assert.Equal(90000.0, ((IArea)again[0].Shape).Area);
         }
     }

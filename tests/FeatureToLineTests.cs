@@ -26,7 +26,7 @@ namespace TALDAVEL.Framework.VCT.Tests
         public void LinesKnowThePolygonOnEachSide()
         {
             IFeatureWorkspace output = NewFileGdb();
-            Assert.True(new MDBToVCTHelper().FeatureToLine(Gdb.Open(Gdb.ImportMdb(TestData.Vct())).OpenFeatureClass("DLTB"), output, "DLTB_JX"));
+            Assert.True(new MDBToVCTHelper().FeatureToLine(Gdb.Open(Gdb.Import(TestData.Vct())).OpenFeatureClass("DLTB"), output, "DLTB_JX"));
 
             List<IFeature> lines = Gdb.Features(output, "DLTB_JX");
             Assert.Equal(5, lines.Count);
@@ -47,7 +47,7 @@ namespace TALDAVEL.Framework.VCT.Tests
             string vct = TestData.Vct(text => text
                 .Replace("39500300,4000000\n39500500,4000000\n39500500,4000200\n39500300,4000200", "39500300,4000000\n39500500,4000200\n39500500,4000000\n39500300,4000200")
                 .Replace("13,0,14", "13"));
-            IFeatureWorkspace input = Gdb.Open(Gdb.ImportMdb(vct));
+            IFeatureWorkspace input = Gdb.Open(Gdb.Import(vct));
             IFeatureWorkspace output = NewFileGdb();
             Assert.True(new MDBToVCTHelper().FeatureToLine(input.OpenFeatureClass("DLTB"), output, "DLTB_JX"));
 
@@ -65,7 +65,7 @@ namespace TALDAVEL.Framework.VCT.Tests
                 .Replace("PolygonEnd", "16\n6001000000\nunknown\n100\n39500100,4000050\n21\n2\n11,12\n0\nPolygonEnd")
                 .Replace("AttributeEnd", "ZD\n16,16,ZD001\nTableEnd\nAttributeEnd"));
             IFeatureWorkspace output = NewFileGdb();
-            Assert.True(new MDBToVCTHelper().FeatureToLineByDLTBAndZD2(Gdb.Open(Gdb.ImportMdb(vct)), output, "ZDDLTB_JX"));
+            Assert.True(new MDBToVCTHelper().FeatureToLineByDLTBAndZD2(Gdb.Open(Gdb.Import(vct)), output, "ZDDLTB_JX"));
 
             List<IFeature> pieces = Gdb.Features(output, "ZDDLTB");
             Assert.Equal(new[] { "-1,3,,城市", "1,1,ZD001,水田", "1,2,ZD001,有林地" },

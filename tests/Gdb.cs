@@ -24,12 +24,12 @@ namespace TALDAVEL.Framework.VCT.Tests
             return (IFeatureWorkspace)factory.OpenFromFile(path, 0);
         }
 
-        /// <summary>Imports a VCT into a new personal geodatabase and gives its path.</summary>
-        public static string ImportMdb(string vct)
+        /// <summary>Imports a VCT (into a new personal geodatabase unless told otherwise) and gives its path.</summary>
+        public static string Import(string vct, int type = 0, string root = null, bool newName = false)
         {
             VCTConvertGeodatabaseHelper helper = new VCTConvertGeodatabaseHelper();
-            helper.RootPath = TestData.NewFolder();
-            return helper.VCTConvertGeodatabse(vct, 0);
+            helper.RootPath = root ?? TestData.NewFolder();
+            return helper.VCTConvertGeodatabse(vct, type, false, newName);
         }
 
         public static List<IFeature> Features(IFeatureWorkspace workspace, string name)

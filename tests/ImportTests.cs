@@ -13,13 +13,6 @@ namespace TALDAVEL.Framework.VCT.Tests
 {
     public class ImportTests
     {
-        private static string Import(string vct, int type, string root = null, bool newName = false)
-        {
-            VCTConvertGeodatabaseHelper helper = new VCTConvertGeodatabaseHelper();
-            helper.RootPath = root ?? TestData.NewFolder();
-            return helper.VCTConvertGeodatabse(vct, type, false, newName);
-        }
-
         /// <summary>The test VCT with a VARBIN column on JZKZD naming an existing file.</summary>
         private static string VctWithVarbin(out string attached)
         {
@@ -37,7 +30,7 @@ namespace TALDAVEL.Framework.VCT.Tests
             string attached;
             string vct = VctWithVarbin(out attached);
             string root = TestData.NewFolder();
-            string mdb = Import(vct, 0, root);
+            string mdb = Gdb.Import(vct, 0, root);
             Assert.Equal(Path.Combine(root, "sample.mdb"), mdb);
             IFeatureWorkspace workspace = Gdb.OpenCopy(mdb);
 
@@ -83,8 +76,8 @@ namespace TALDAVEL.Framework.VCT.Tests
         {
             string vct = TestData.Vct();
             string root = TestData.NewFolder();
-            Import(vct, 0, root);
-            string mdb = Import(vct, 0, root);
+            Gdb.Import(vct, 0, root);
+            string mdb = Gdb.Import(vct, 0, root);
             Assert.Equal(3, Gdb.Features(Gdb.OpenCopy(mdb), "DLTB").Count);
         }
 
@@ -93,12 +86,12 @@ namespace TALDAVEL.Framework.VCT.Tests
         {
             string vct = TestData.Vct();
             string root = TestData.NewFolder();
-            string gdb = Import(vct, 1, root);
+            string gdb = Gdb.Import(vct, 1, root);
             Assert.Equal(Path.Combine(root, "sample.gdb"), gdb);
             Assert.True(Directory.Exists(gdb));
             Assert.Equal(2, Gdb.Features(Gdb.Open(gdb), "JZKZD").Count);
 
-            string fresh = Import(vct, 1, root, true);
+            string fresh = Gdb.Import(vct, 1, root, true);
             Assert.Matches("^[0-9a-f]{32}\\.gdb$", Path.GetFileName(fresh));
             Assert.Equal(3, Gdb.Features(Gdb.Open(fresh), "DLTB").Count);
         }
@@ -118,7 +111,7 @@ namespace TALDAVEL.Framework.VCT.Tests
         {
             string vct = TestData.Vct();
             string connection = SdeConnection(vct);
-            Assert.Equal(connection, Import(vct, 2, connection));
+            Assert.Equal(connection, Gdb.Import(vct, 2, connection));
             IFeatureWorkspace workspace = Gdb.Open(connection.Substring(connection.IndexOf("DATABASE=") + 9));
             Assert.Equal(3, Gdb.Features(workspace, "DLTB").Count);
             Assert.Equal(2, Gdb.Rows(workspace, "QSDWDMB").Count);
@@ -129,7 +122,7 @@ namespace TALDAVEL.Framework.VCT.Tests
         {
             string vct = TestData.Vct(text => text.Replace("6,6,2001010100,201", "6,X,2001010100,201"));
             string connection = SdeConnection(vct);
-            Assert.ThrowsAny<Exception>(() => Import(vct, 2, connection));
+            Assert.ThrowsAny<Exception>(() => Gdb.Import(vct, 2, connection));
             IFeatureWorkspace workspace = Gdb.Open(connection.Substring(connection.IndexOf("DATABASE=") + 9));
             Assert.Empty(Gdb.Rows(workspace, "QSDWDMB"));
             Assert.Empty(Gdb.Features(workspace, "JZKZD"));
@@ -146,7 +139,7 @@ namespace TALDAVEL.Framework.VCT.Tests
         public void APolygonOfFewerThanThreePointsGetsNoShape()
         {
             string vct = TestData.Vct(text => text.Replace("PolygonEnd", "15\r\n2001010100\r\nunknown\r\n100\r\n39500100,4000050\r\n21\r\n1\r\n10\r\n0\r\nPolygonEnd"));
-            var polygons = Gdb.Features(Gdb.OpenCopy(Import(vct, 0)), "DLTB");
+            var polygons = Gdb.Features(Gdb.OpenCopy(Gdb.Import(vct, 0)), "DLTB");
             Assert.Equal(4, polygons.Count);
             Assert.Null(polygons[3].Shape);
         }
