@@ -39,9 +39,9 @@ namespace TALDAVEL.Framework.VCT.Tests
             Assert.Equal(string.Empty, ((object)null).ToTrim());
             Assert.Equal(0, "abc".ToDouble());
             Assert.Equal(1.24, "1.235".ToDouble(2));
-            Assert.Equal(-1.235, "-1.235".ToDouble(2));
+            Assert.Equal(-1.24, "-1.235".ToDouble(2));
             Assert.Equal(2.5m, "2.45".ToDecimal(1));
-            Assert.Equal(-2.45m, "-2.45".ToDecimal(1));
+            Assert.Equal(-2.5m, "-2.45".ToDecimal(1));
             Assert.Equal(decimal.Zero, "x".ToDecimal());
         }
     }

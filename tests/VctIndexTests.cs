@@ -1,3 +1,4 @@
+using System.Globalization;
 using System.IO;
 using System.Linq;
 using TALDAVEL.Framework.VCT.Helper;
@@ -58,6 +59,36 @@ namespace TALDAVEL.Framework.VCT.Tests
             string[][] annotations = Entries(vct, "ZJ");
             Assert.Equal(new[] { "7", "39500050", "4000050", "39500050", "4000050" }, annotations[0].Take(5));
             Assert.Equal("7", LineAt(vct, annotations[0][5]));
+        }
+
+        [Fact]
+        public void ExtentsKeepTheirDecimalPointUnderAnyCulture()
+        {
+            CultureInfo culture = CultureInfo.CurrentCulture;
+            CultureInfo.CurrentCulture = new CultureInfo("de-DE");
+            try
+            {
+                string vct = TestData.Vct();
+                new VCTIndexHelper().CreateIdxByVCTFile(vct, false);
+                Assert.Equal(new[] { "1", "39500010.5", "4000020.25", "39500010.5", "4000020.25" }, Entries(vct, "JZKZD")[0].Take(5));
+                Assert.All(Entries(vct, "JZKZD"), e => Assert.Equal(7, e.Length));
+            }
+            finally
+            {
+                CultureInfo.CurrentCulture = culture;
+            }
+        }
+
+        [Fact]
+        public void ALineRecordThatCannotBeIndexedLosesOnlyItself()
+        {
+            // The first line record's id does not parse, and the second topology arc repeats the first's id.
+            string vct = TestData.Vct(text => text.Replace("LineBegin\n3\n", "LineBegin\nX3\n").Replace("\n11\n1099000000", "\n10\n1099000000"));
+            new VCTIndexHelper().CreateIdxByVCTFile(vct, false);
+
+            Assert.Equal(new[] { "10", "12", "13", "14" }, Entries(vct, "TopoArcs").Select(a => a[0]));
+            Assert.Equal(new[] { "39500100", "4000000", "39500200", "4000100" }, Entries(vct, "TopoArcs")[1].Skip(1).Take(4));
+            Assert.False(File.Exists(Path.Combine(Path.GetDirectoryName(vct), "sample_idx", "XZQJX.idx")));
         }
 
         [Fact]

@@ -1,6 +1,7 @@
 using System;
 using System.Collections.Generic;
 using System.Linq;
+using System.Runtime.InteropServices;
 using TALDAVEL.Framework.VCT.Helper;
 using Xunit;
 
@@ -60,6 +61,23 @@ namespace TALDAVEL.Framework.VCT.Tests
             WKBGeometry collection = WKBConvertor.FromWKB(new Wkb(bigEndian).Head(7).Count(2).Then(new Wkb(bigEndian).Head(1).Xy(5, 6)).Then(polygonWkb).Bytes);
             Assert.Equal(5, collection.Collection.wkbGeometries[0].Point.point.x);
             Assert.Equal(2u, collection.Collection.wkbGeometries[1].Polygon.numRings);
+        }
+
+        [Fact]
+        public void ARecordMarshalsIntoItsStruct()
+        {
+            GCHandle handle = GCHandle.Alloc(new Wkb(false).Head(2).Count(1).Xy(3, 4).Bytes, GCHandleType.Pinned);
+            try
+            {
+                WKBLineString line = Marshal.PtrToStructure<WKBLineString>(handle.AddrOfPinnedObject());
+                Assert.Equal(WKBGeometryType.wkbLineString, line.wkbType);
+                Assert.Equal(1u, line.numPoints);
+                Assert.Equal(4, line.points[0].y);
+            }
+            finally
+            {
+                handle.Free();
+            }
         }
 
         [Fact]

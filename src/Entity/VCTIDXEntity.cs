@@ -1,3 +1,5 @@
+using System.Globalization;
+
 namespace TALDAVEL.Framework.VCT.Entity
 {
     /// <summary>
@@ -32,7 +34,7 @@ namespace TALDAVEL.Framework.VCT.Entity
         /// </summary>
         public override string ToString()
         {
-            string result = string.Format("{0},{1},{2},{3},{4},{5},{6}", this.BSM, this.Extent[0], this.Extent[1], this.Extent[2], this.Extent[3], this.ShapePosition, this.AttrPosition);
+            string result = string.Format(CultureInfo.InvariantCulture, "{0},{1},{2},{3},{4},{5},{6}", this.BSM, this.Extent[0], this.Extent[1], this.Extent[2], this.Extent[3], this.ShapePosition, this.AttrPosition);
             return result;
         }
     }

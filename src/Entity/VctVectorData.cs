@@ -215,6 +215,13 @@ namespace TALDAVEL.Framework.VCT.Entity
                             }
                             columnsArr = new string[columnscount];
                             icount = 0;
+                            //无字段的表直接加入列表
+                            if (columnscount == 0)
+                            {
+                                VctTableStructureEntity emptytable = new VctTableStructureEntity();
+                                emptytable.SetValueByVCTStr(tablename, columnscount, nonegeo, columnsArr);
+                                TableStructureList.Add(emptytable);
+                            }
                         }
                         else
                         {

@@ -45,9 +45,8 @@ namespace TALDAVEL.Framework.VCT.Extend
                 return 0;
             double result;
             double.TryParse(value.ToString(), out result);
-            // Only positive values are rounded, so -1.235 with w = 2 comes back unchanged. 1.235
-            // becomes 1.24 under away-from-zero rounding.
-            if (result > 0)
+            // Values are rounded away from zero, so 1.235 with w = 2 becomes 1.24 and -1.235 -1.24.
+            if (result != 0)
             {
                 result = Math.Round(result, w, MidpointRounding.AwayFromZero);
             }
@@ -80,7 +79,7 @@ namespace TALDAVEL.Framework.VCT.Extend
                 return decimal.Zero;                
             decimal result;
             decimal.TryParse(value.ToString(), out result);
-            if (result > decimal.Zero) {
+            if (result != decimal.Zero) {
                 result = Math.Round(result, w, MidpointRounding.AwayFromZero);
             }
             return result;

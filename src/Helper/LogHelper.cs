@@ -8,10 +8,10 @@ namespace TALDAVEL.Framework.VCT.Helper
     {
         private static string filePath = AppDomain.CurrentDomain.BaseDirectory + "日志2";
         /// <summary>
-        /// The date is read once, when the class is first used, so a process running past midnight
-        /// keeps writing to the earlier day's file.
+        /// The date is read at each use, so a process running past midnight writes to the new
+        /// day's file.
         /// </summary>
-        private static string logFileName = filePath + "\\" + System.DateTime.Now.ToString("yyyy-MM-dd") + ".log";
+        private static string logFileName { get { return filePath + "\\" + System.DateTime.Now.ToString("yyyy-MM-dd") + ".log"; } }
         /// <summary>
         /// 初始化文件目录和文件
         /// </summary>

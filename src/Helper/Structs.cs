@@ -3,10 +3,10 @@ using System.Runtime.InteropServices;
 namespace TALDAVEL.Framework.VCT.Helper
 {
     /// <summary>
-    /// Sequential layout keeps fields in declaration order so the struct follows the binary record:
-    /// one byte order byte, a four-byte type, then the count and point data.
+    /// Sequential layout with no packing keeps fields in declaration order so the struct follows the
+    /// binary record: one byte order byte, a four-byte type, then the count and point data.
     /// </summary>
-    [StructLayout(LayoutKind.Sequential)]
+    [StructLayout(LayoutKind.Sequential, Pack = 1)]
     public struct WKBLineString
     {
         public TALDAVEL.Framework.VCT.Helper.WKBByteOrder byteOrder;
@@ -32,7 +32,7 @@ namespace TALDAVEL.Framework.VCT.Helper
         public TALDAVEL.Framework.VCT.Helper.Point2D[] points;
     }
 
-    [StructLayout(LayoutKind.Sequential)]
+    [StructLayout(LayoutKind.Sequential, Pack = 1)]
     public struct WKBMultiLineString
     {
         public TALDAVEL.Framework.VCT.Helper.WKBByteOrder byteOrder;
@@ -46,7 +46,7 @@ namespace TALDAVEL.Framework.VCT.Helper
         public TALDAVEL.Framework.VCT.Helper.WKBLineString[] wkbLineStrings;
     }
 
-    [StructLayout(LayoutKind.Sequential)]
+    [StructLayout(LayoutKind.Sequential, Pack = 1)]
     public struct WKBMultiPoint
     {
         public TALDAVEL.Framework.VCT.Helper.WKBByteOrder byteOrder;
@@ -56,7 +56,7 @@ namespace TALDAVEL.Framework.VCT.Helper
         public TALDAVEL.Framework.VCT.Helper.WKBPoint[] wkbPoints;
     }
 
-    [StructLayout(LayoutKind.Sequential)]
+    [StructLayout(LayoutKind.Sequential, Pack = 1)]
     public struct WKBMultiPolygon
     {
         public TALDAVEL.Framework.VCT.Helper.WKBByteOrder byteOrder;
@@ -66,7 +66,7 @@ namespace TALDAVEL.Framework.VCT.Helper
         public TALDAVEL.Framework.VCT.Helper.WKBPolygon[] wkbPolygons;
     }
 
-    [StructLayout(LayoutKind.Sequential)]
+    [StructLayout(LayoutKind.Sequential, Pack = 1)]
     public struct WKBObject
     {
         public TALDAVEL.Framework.VCT.Helper.WKBByteOrder byteOrder;
@@ -78,7 +78,7 @@ namespace TALDAVEL.Framework.VCT.Helper
         private int[] Marshaling;
     }
 
-    [StructLayout(LayoutKind.Sequential)]
+    [StructLayout(LayoutKind.Sequential, Pack = 1)]
     public struct WKBPoint
     {
         public TALDAVEL.Framework.VCT.Helper.WKBByteOrder byteOrder;
@@ -87,7 +87,7 @@ namespace TALDAVEL.Framework.VCT.Helper
         private int[] Marshaling;
     }
 
-    [StructLayout(LayoutKind.Sequential)]
+    [StructLayout(LayoutKind.Sequential, Pack = 1)]
     public struct WKBPolygon
     {
         public TALDAVEL.Framework.VCT.Helper.WKBByteOrder byteOrder;
@@ -101,7 +101,7 @@ namespace TALDAVEL.Framework.VCT.Helper
         public TALDAVEL.Framework.VCT.Helper.LinearRing[] rings;
     }
 
-    [StructLayout(LayoutKind.Sequential)]
+    [StructLayout(LayoutKind.Sequential, Pack = 1)]
     public struct WKBGeometryCollection
     {
         public TALDAVEL.Framework.VCT.Helper.WKBByteOrder byteOrder;

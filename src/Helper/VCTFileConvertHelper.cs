@@ -41,14 +41,13 @@ namespace TALDAVEL.Framework.VCT.Helper
                 VctVectorData.VCTStreamReader = VctVectorData.VctHead.SetValueByVCTFile(vctfilepath);
                 VctVectorData.SetFeatureCodeTypeList(VctVectorData.VCTStreamReader);
                 VctVectorData.SetTableStructureList(VctVectorData.VCTStreamReader);
-                // If either set step throws, this Dispose is skipped and the reader stays open;
-                // the catch rethrows without closing it.
+                // If either set step throws, the catch closes the reader before rethrowing.
                 VctVectorData.VCTStreamReader.Dispose();
                 return VctVectorData;
             }
             catch (Exception err)
             {
-
+                VctVectorData.VCTStreamReader?.Dispose();
                 // Rethrowing with "throw err" resets the stack trace to this line.
                 throw err;
             }
@@ -77,7 +76,7 @@ namespace TALDAVEL.Framework.VCT.Helper
             }
             catch (Exception err)
             {
-
+                VctVectorData.VCTStreamReader?.Dispose();
                 throw err;
             }
 

@@ -1,6 +1,7 @@
 using TALDAVEL.Framework.VCT.Entity;
 using System;
 using System.Collections.Generic;
+using System.Globalization;
 using System.IO;
 using System.Linq;
 using System.Text;
@@ -102,9 +103,9 @@ namespace TALDAVEL.Framework.VCT.Helper
                 Dictionary<string, List<VCTIDXEntity>> tableidxsource = new Dictionary<string, List<VCTIDXEntity>>();
                 foreach (var item in dicline)
                 {
-                    // FirstOrDefault returns null for a feature code not listed in the structure
-                    // section, and reading AttributeTableName then throws.
-                    string tablename = vectordata.FeatureCodeTypeList.FirstOrDefault(x => x.Code == item.Key).AttributeTableName;
+                    // A feature code not listed in the structure section has no table to index.
+                    string tablename = vectordata.FeatureCodeTypeList.FirstOrDefault(x => x.Code == item.Key)?.AttributeTableName;
+                    if (tablename == null) continue;
                     if (!tableidxsource.ContainsKey(tablename))
                     {
                         tableidxsource.Add(tablename, new List<VCTIDXEntity>());
@@ -113,7 +114,8 @@ namespace TALDAVEL.Framework.VCT.Helper
                 }
                 foreach (var item in dicpoint)
                 {
-                    string tablename = vectordata.FeatureCodeTypeList.FirstOrDefault(x => x.Code == item.Key).AttributeTableName;
+                    string tablename = vectordata.FeatureCodeTypeList.FirstOrDefault(x => x.Code == item.Key)?.AttributeTableName;
+                    if (tablename == null) continue;
                     if (!tableidxsource.ContainsKey(tablename))
                     {
                         tableidxsource.Add(tablename, new List<VCTIDXEntity>());
@@ -122,7 +124,8 @@ namespace TALDAVEL.Framework.VCT.Helper
                 }
                 foreach (var item in dicpolygon)
                 {
-                    string tablename = vectordata.FeatureCodeTypeList.FirstOrDefault(x => x.Code == item.Key).AttributeTableName;
+                    string tablename = vectordata.FeatureCodeTypeList.FirstOrDefault(x => x.Code == item.Key)?.AttributeTableName;
+                    if (tablename == null) continue;
                     if (!tableidxsource.ContainsKey(tablename))
                     {
                         tableidxsource.Add(tablename, new List<VCTIDXEntity>());
@@ -131,7 +134,8 @@ namespace TALDAVEL.Framework.VCT.Helper
                 }
                 foreach (var item in dicannoation)
                 {
-                    string tablename = vectordata.FeatureCodeTypeList.FirstOrDefault(x => x.Code == item.Key).AttributeTableName;
+                    string tablename = vectordata.FeatureCodeTypeList.FirstOrDefault(x => x.Code == item.Key)?.AttributeTableName;
+                    if (tablename == null) continue;
                     if (!tableidxsource.ContainsKey(tablename))
                     {
                         tableidxsource.Add(tablename, new List<VCTIDXEntity>());
@@ -194,10 +198,10 @@ namespace TALDAVEL.Framework.VCT.Helper
                     {
                         var recordStrarr = idxdata[4].Split(',');
                         double[] recordarr = new double[4];
-                        recordarr[0] = double.Parse(recordStrarr[0]);
-                        recordarr[1] = double.Parse(recordStrarr[1]);
-                        recordarr[2] = double.Parse(recordStrarr[0]);
-                        recordarr[3] = double.Parse(recordStrarr[1]);
+                        recordarr[0] = double.Parse(recordStrarr[0], CultureInfo.InvariantCulture);
+                        recordarr[1] = double.Parse(recordStrarr[1], CultureInfo.InvariantCulture);
+                        recordarr[2] = double.Parse(recordStrarr[0], CultureInfo.InvariantCulture);
+                        recordarr[3] = double.Parse(recordStrarr[1], CultureInfo.InvariantCulture);
                         var idx = new VCTIDXEntity() { BSM = int.Parse(idxdata[0]), Extent = recordarr, ShapePosition = position };
                         if (!dicpoint.ContainsKey(idxdata[1]))
                         {
@@ -286,8 +290,8 @@ namespace TALDAVEL.Framework.VCT.Helper
                             continue;
                         }
 
-                        double x1 = double.Parse(pointarr[0]);
-                        double y1 = double.Parse(pointarr[1]);
+                        double x1 = double.Parse(pointarr[0], CultureInfo.InvariantCulture);
+                        double y1 = double.Parse(pointarr[1], CultureInfo.InvariantCulture);
                         if (extent[0] > x1)
                         {
                             extent[0] = x1;
@@ -314,6 +318,13 @@ namespace TALDAVEL.Framework.VCT.Helper
                 }
                 catch
                 {
+                    // A record whose id does not parse or repeats a topology line is skipped, and
+                    // the next record starts afresh.
+                    if (readstr == "0")
+                    {
+                        indexcount = 0;
+                        extent = new double[4] { double.MaxValue, double.MaxValue, double.MinValue, double.MinValue };
+                    }
                     continue;
                 }
                 finally
@@ -444,10 +455,10 @@ namespace TALDAVEL.Framework.VCT.Helper
                         {
                             var recordStrarr = idxdata[5].Split(',');
                             double[] recordarr = new double[4];
-                            recordarr[0] = double.Parse(recordStrarr[0]);
-                            recordarr[1] = double.Parse(recordStrarr[1]);
-                            recordarr[2] = double.Parse(recordStrarr[0]);
-                            recordarr[3] = double.Parse(recordStrarr[1]);
+                            recordarr[0] = double.Parse(recordStrarr[0], CultureInfo.InvariantCulture);
+                            recordarr[1] = double.Parse(recordStrarr[1], CultureInfo.InvariantCulture);
+                            recordarr[2] = double.Parse(recordStrarr[0], CultureInfo.InvariantCulture);
+                            recordarr[3] = double.Parse(recordStrarr[1], CultureInfo.InvariantCulture);
                             var idx = new VCTIDXEntity() { BSM = int.Parse(idxdata[0]), Extent = recordarr, ShapePosition = position };
                             if (!dicannoa.ContainsKey(idxdata[1]))
                             {
