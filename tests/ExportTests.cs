@@ -106,11 +106,32 @@ namespace TALDAVEL.Framework.VCT.Tests
         [InlineData("110101001", null, "110101001000")]
         [InlineData("110101", null, "110101000000")]
         [InlineData("110101", "1101010010012345", "110012345000")]
+        [InlineData(null, "1101010010012345", "110012345000")]
         public void NamesTheFileFromTheRegionCode(string xzqdm, string ffh, string code)
         {
             string template = TestData.Vct();
             string vct = Export(Gdb.Import(template), template, xzqdm, ffh);
             Assert.Equal("2001G" + DateTime.Now.ToString("yyyy") + code + ".VCT", Path.GetFileName(vct));
+        }
+
+        [Fact]
+        public void TheSameHelperExportsAgainIntoTheSameFolder()
+        {
+            string scan = Path.Combine(TestData.NewFolder(), "scan.txt");
+            File.WriteAllText(scan, "scan");
+            string template = TestData.Vct(text => text.Replace("JZKZD,3", "JZKZD,4").Replace("KZDMC,Char,50", "KZDMC,Char,50\nFJ,Varbin").Replace(",J1", ",J1," + scan).Replace(",J2", ",J2,"));
+            string mdb = Gdb.Import(template);
+            VctVectorData data = new VCTFileConvertHelper().GetVctVectorData(template, true);
+            data.VctHead.XZQDM = "110101001";
+            data.VctHead.DK = 3;
+            MDBToVCTHelper helper = new MDBToVCTHelper();
+            helper.RootPath = TestData.NewFolder();
+            helper.MaxBSM = 1;
+            helper.MDBToVCT(mdb, data);
+
+            string[] lines = TestData.Lines(helper.MDBToVCT(mdb, data));
+            Assert.Equal(3, Records(Section(lines, "PolygonBegin", "PolygonEnd")).Count);
+            Assert.Contains(lines, l => l.EndsWith(",J1," + Path.Combine(helper.RootPath, "外挂文件", "JZKZD", "scan.txt")));
         }
 
         [Fact]

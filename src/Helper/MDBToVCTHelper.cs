@@ -51,6 +51,8 @@ namespace TALDAVEL.Framework.VCT.Helper
         public string MDBToVCT(string mdbpath, VctVectorData vctdata, string ffh=null)
         {
             LogHelper.InitLogFile();
+            //每次导出都在新的临时库中重新生成面转线图层
+            ploygontolinelayernamelist = null;
             // Leftover "tempvct" from earlier runs is removed if possible. The relative path
             // refers to the current directory, while new work goes under a GUID folder in the
             // application base directory, so runs never share files.
@@ -103,18 +105,20 @@ namespace TALDAVEL.Framework.VCT.Helper
 
             FileStream savefilestream = new FileStream(savepath, FileMode.Create);
             StreamWriter outsw = new StreamWriter(savefilestream, Encoding.GetEncoding("gb2312"));
+            StreamWriter vctvarcharsw = null;
+            StreamWriter stylesw = null;
 
             try
             {
                 string vctvarcharpath = tempsavepath + "\\vctvarchar.txt";
                 FileStream vctvarcharfilestream = new FileStream(vctvarcharpath, FileMode.OpenOrCreate);
-                StreamWriter vctvarcharsw = new StreamWriter(vctvarcharfilestream, Encoding.GetEncoding("gb2312"));
+                vctvarcharsw = new StreamWriter(vctvarcharfilestream, Encoding.GetEncoding("gb2312"));
                 vctvarcharsw.WriteLine("VarcharBegin");
 
 
                 string styletxtpath = tempsavepath + "\\vctstyle.txt";
                 FileStream stylefilestrem = new FileStream(styletxtpath, FileMode.OpenOrCreate);
-                StreamWriter stylesw = new StreamWriter(stylefilestrem, Encoding.GetEncoding("gb2312"));
+                stylesw = new StreamWriter(stylefilestrem, Encoding.GetEncoding("gb2312"));
                 stylesw.WriteLine("StyleBegin");
                 stylesw.WriteLine("RepresentationBegin");
                 #region geodatabase仓储
@@ -215,6 +219,7 @@ namespace TALDAVEL.Framework.VCT.Helper
                     {
                         outsw.WriteLine(line);
                     }
+                    sr.Dispose();
                 }
                 #endregion
 
@@ -229,6 +234,7 @@ namespace TALDAVEL.Framework.VCT.Helper
                 {
                     outsw.WriteLine(vctvarcharline);
                 }
+                vctvarcharsr.Dispose();
 
                 StreamReader styleline = new StreamReader(styletxtpath, Encoding.GetEncoding("gb2312"));
                 String stylelineline = string.Empty;
@@ -236,6 +242,7 @@ namespace TALDAVEL.Framework.VCT.Helper
                 {
                     outsw.WriteLine(stylelineline);
                 }
+                styleline.Dispose();
 
 
                 outsw.Flush();
@@ -251,10 +258,12 @@ namespace TALDAVEL.Framework.VCT.Helper
             }
             finally
             {
-                // The writer and stream are disposed again after the normal path, and disposing
-                // twice has no effect. On failure, this is what closes the partly written file.
+                // The writers and streams are disposed again after the normal path, and disposing
+                // twice has no effect. On failure, this is what closes the partly written files.
                 outsw.Dispose();
                 savefilestream.Dispose();
+                if (vctvarcharsw != null) vctvarcharsw.Dispose();
+                if (stylesw != null) stylesw.Dispose();
             }
 
             return savepath;
@@ -508,11 +517,10 @@ namespace TALDAVEL.Framework.VCT.Helper
                 {
                     object objval = cFeature.get_Value(vctcolumnIndex);
 
-                    // For DLTB rows, the BZ value is blanked when XZQDM starts with "22". This
-                    // assumes XZQDM is not null.
+                    // For DLTB rows, the BZ value is blanked when XZQDM starts with "22".
                     if (ColumnNameList[i].ColumnName == "BZ" && tablename == "DLTB")
                     {
-                        if (vctdata.VctHead.XZQDM.StartsWith("22"))
+                        if (vctdata.VctHead.XZQDM.ToTrim().StartsWith("22"))
                         {
                             objval = null;
                         }
@@ -829,6 +837,7 @@ namespace TALDAVEL.Framework.VCT.Helper
             {
                 outsw.WriteLine(polygonlineline);
             }
+            polygonline.Dispose();
             outsw.WriteLine("PolygonEnd");
         }
 
@@ -898,7 +907,7 @@ namespace TALDAVEL.Framework.VCT.Helper
                 dsdsdsdvcbvbvbv = dsdsdsdvcbvbvbv.Distinct().ToList();
 
                 // Segments whose LeftFID equals RightFID have the same polygon on both sides. They
-                // are removed from the shared dictionary by matching length, which affects every
+                // are removed from the shared dictionary by length among such segments, which affects every
                 // later polygon that looks up that FID. Because of this shared edit, dicline is
                 // passed by ref and polygons must be written one by one in cursor order.
                 List<TopoJXEntity> dedsddsdsd = dsdsdsdvcbvbvbv.FindAll(x =>
@@ -915,7 +924,7 @@ namespace TALDAVEL.Framework.VCT.Helper
                     foreach (var deleteTopo in dedsddsdsd)
                     {
                         if (dicline.ContainsKey(deleteTopo.LeftFID))
-                            dicline[deleteTopo.LeftFID].RemoveAll(x => x.length == deleteTopo.length);
+                            dicline[deleteTopo.LeftFID].RemoveAll(x => x.LeftFID == x.RightFID && x.length == deleteTopo.length);
                     }
 
                     dsdsdsdvcbvbvbv = new List<TopoJXEntity>();
@@ -1221,7 +1230,7 @@ namespace TALDAVEL.Framework.VCT.Helper
             IFeatureClass pLineFeatureClass = null;
 
             // Each "_JX" line layer is built and its lines written to the output only once per
-            // helper instance. Later polygon tables sharing the same layer name reuse the existing
+            // export. Later polygon tables sharing the same layer name reuse the existing
             // feature class. Without this check the boundary lines would be emitted twice and get
             // new BSM values that no longer match OBJECTID2.
             if (ploygontolinelayernamelist.Count(x => x == linelayername) == 0)
@@ -1692,8 +1701,8 @@ namespace TALDAVEL.Framework.VCT.Helper
 
         /// <summary>
         /// Only a value that names an existing file is copied, into RootPath\外挂文件\&lt;table&gt;.
-        /// The row then records the new path. Otherwise an empty string is appended. File.Copy
-        /// without overwrite throws if a file with the same name is already there.
+        /// The row then records the new path. Otherwise an empty string is appended. A file of the
+        /// same name already there is overwritten.
         /// </summary>
         void VarBinFileCoby(string tablename, StringBuilder hsb, object valueobj)
         {
@@ -1706,7 +1715,7 @@ namespace TALDAVEL.Framework.VCT.Helper
                     Directory.CreateDirectory(savefilepath);
                 }
                 savefilepath = Path.Combine(savefilepath, Path.GetFileName(valueobj.ToTrim()));
-                File.Copy(valueobj.ToTrim(), savefilepath);
+                File.Copy(valueobj.ToTrim(), savefilepath, true);
             }
             hsb.Append(savefilepath);
         }
