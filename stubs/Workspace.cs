@@ -526,7 +526,12 @@ namespace ESRI.ArcGIS.Geodatabase
 
         public void StartEditOperation() { operationStart = Snapshot(); }
 
-        public void StopEditOperation() { operationStart = null; }
+        public void StopEditOperation()
+        {
+            if (operationStart == null)
+                throw new InvalidOperationException("No edit operation is in progress.");
+            operationStart = null;
+        }
 
         public void AbortEditOperation()
         {

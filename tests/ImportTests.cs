@@ -74,7 +74,8 @@ namespace TALDAVEL.Framework.VCT.Tests
         [Fact]
         public void AnExistingPersonalGeodatabaseIsReplaced()
         {
-            string vct = TestData.Vct();
+            string attached;
+            string vct = VctWithVarbin(out attached);
             string root = TestData.NewFolder();
             Gdb.Import(vct, 0, root);
             string mdb = Gdb.Import(vct, 0, root);
@@ -122,10 +123,20 @@ namespace TALDAVEL.Framework.VCT.Tests
         {
             string vct = TestData.Vct(text => text.Replace("6,6,2001010100,201", "6,X,2001010100,201"));
             string connection = SdeConnection(vct);
-            Assert.ThrowsAny<Exception>(() => Gdb.Import(vct, 2, connection));
+            Assert.IsType<FormatException>(Record.Exception(() => Gdb.Import(vct, 2, connection)));
             IFeatureWorkspace workspace = Gdb.Open(connection.Substring(connection.IndexOf("DATABASE=") + 9));
             Assert.Empty(Gdb.Rows(workspace, "QSDWDMB"));
             Assert.Empty(Gdb.Features(workspace, "JZKZD"));
+        }
+
+        [Fact]
+        public void AFeatureWithoutAnAttributeRecordTakesNoneFromTheOneBefore()
+        {
+            string vct = TestData.Vct(text => text.Replace("5,5,2001010100,031", "50,5,2001010100,031"));
+            var polygons = Gdb.Features(Gdb.OpenCopy(Gdb.Import(vct, 0)), "DLTB");
+            Assert.Equal("水田", Gdb.Value(polygons[0], "DLMC"));
+            Assert.Equal(DBNull.Value, Gdb.Value(polygons[1], "DLMC"));
+            Assert.Equal(10000.0, ((IArea)polygons[1].Shape).Area);
         }
 
         [Fact]

@@ -302,6 +302,8 @@ namespace TALDAVEL.Framework.VCT.Helper
                             if (pWorkspaceEdit!=null)
                             {
                                 pWorkspaceEdit.AbortEditOperation();
+                                pWorkspaceEdit.StopEditing(false);
+                                pWorkspaceEdit = null;
                             }
                             throw (ex);
                         }
@@ -337,11 +339,6 @@ namespace TALDAVEL.Framework.VCT.Helper
                 ITable pTable = null;
                 ICursor pTableCursor = null;
                 IRowBuffer pRowBuff = null;
-
-                comReleaser.ManageLifetime(pFlds);
-                comReleaser.ManageLifetime(pTable);
-                comReleaser.ManageLifetime(pTableCursor);
-                comReleaser.ManageLifetime(pRowBuff);
 
                 List<VctColumnItem> ColumnNameList = null;
                 string currenttablename = string.Empty;
@@ -389,9 +386,17 @@ namespace TALDAVEL.Framework.VCT.Helper
                             ColumnNameList = vctdata.TableStructureList.FirstOrDefault(x => x.TableName == currenttablename).Columns;
 
                             pTable = pFeatureWorkSpace.OpenTable(currenttablename);
+                            if (pTableCursor != null)
+                            {
+                                pTableCursor.Flush();
+                            }
                             pTableCursor = pTable.Insert(true);
                             pFlds = pTableCursor.Fields;
                             pRowBuff = pTable.CreateRowBuffer();
+                            comReleaser.ManageLifetime(pFlds);
+                            comReleaser.ManageLifetime(pTable);
+                            comReleaser.ManageLifetime(pTableCursor);
+                            comReleaser.ManageLifetime(pRowBuff);
                             continue;
                         }
                         #endregion
@@ -421,6 +426,10 @@ namespace TALDAVEL.Framework.VCT.Helper
                         text = VCTIndexHelper.ReadLine(streamReader).Trim();
                     }
 
+                }
+                if (pTableCursor != null)
+                {
+                    pTableCursor.Flush();
                 }
             }
 
@@ -605,10 +614,6 @@ namespace TALDAVEL.Framework.VCT.Helper
                             IFields pFlds = null;
 
                             comReleaser.ManageLifetime(factory);
-                            comReleaser.ManageLifetime(pFeatureClass);
-                            comReleaser.ManageLifetime(pFeatureCursor);
-                            comReleaser.ManageLifetime(pFeatureBuffer);
-                            comReleaser.ManageLifetime(pFlds);
 
                             List<VctColumnItem> ColumnNameList = null;
                             string OldTableName = string.Empty;
@@ -668,6 +673,10 @@ namespace TALDAVEL.Framework.VCT.Helper
                                         pFeatureCursor = pFeatureClass.Insert(true);
                                         pFlds = pFeatureClass.Fields;
                                         pFeatureBuffer = pFeatureClass.CreateFeatureBuffer();
+                                        comReleaser.ManageLifetime(pFeatureClass);
+                                        comReleaser.ManageLifetime(pFeatureCursor);
+                                        comReleaser.ManageLifetime(pFeatureBuffer);
+                                        comReleaser.ManageLifetime(pFlds);
                                     }
 
                                     OldTableName = linelist[1];
@@ -686,6 +695,12 @@ namespace TALDAVEL.Framework.VCT.Helper
                                         line = RegexReplace(line.Substring(line.IndexOf(vctdata.VctHead.Separator) + 1));
                                         ColumnValueArry = line.Split(vctdata.VctHead.Separator.ToArray());
                                         SetAttributeValue(streamReader, vctdata, dicvarchar, pFlds, pFeatureBuffer, ColumnNameList, ColumnValueArry);
+                                    }
+                                    else
+                                    {
+                                        //没有属性记录的要素不沿用上一个要素的属性值
+                                        pFeatureBuffer = pFeatureClass.CreateFeatureBuffer();
+                                        comReleaser.ManageLifetime(pFeatureBuffer);
                                     }
 
                                     //处理几何属性
@@ -1645,13 +1660,14 @@ namespace TALDAVEL.Framework.VCT.Helper
                                         text = VCTIndexHelper.ReadLine(streamReader).Trim();
                                         while (string.IsNullOrEmpty(text) || text != "0")
                                         {
-                                            text = VCTIndexHelper.ReadLine(streamReader).Trim();
-                                        }
-                                        string[] valueandrealvalue = text.Split(new char[] { ',' });
+                                            string[] valueandrealvalue = text.Split(new char[] { ',' });
 
-                                        if (valueandrealvalue.Length > 1 && valueandrealvalue[0] == item.Value)
-                                        {
-                                            item.Value = valueandrealvalue[1];
+                                            if (valueandrealvalue.Length > 1 && valueandrealvalue[0] == item.Value)
+                                            {
+                                                item.Value = valueandrealvalue[1];
+                                                break;
+                                            }
+                                            text = VCTIndexHelper.ReadLine(streamReader).Trim();
                                         }
 
 
@@ -1967,9 +1983,10 @@ namespace TALDAVEL.Framework.VCT.Helper
                        }
 
                        int checkint = 1;
+                       string basename = item.TCMC;
                        while (checkdata.Count(x => x == item.TCMC) > 0)
                        {
-                           item.TCMC = item.TCMC + checkint.ToString();
+                           item.TCMC = basename + checkint.ToString();
                            checkint++;
                        }
 
@@ -2366,7 +2383,7 @@ namespace TALDAVEL.Framework.VCT.Helper
                     Directory.CreateDirectory(newfilepath);
                 }
                 newfilepath = Path.Combine(newfilepath, Path.GetFileName(valueobj.ToTrim()));
-                File.Copy(valueobj.ToTrim(), newfilepath);
+                File.Copy(valueobj.ToTrim(), newfilepath, true);
             }
             return newfilepath;
         } 
