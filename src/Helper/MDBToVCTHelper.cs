@@ -336,8 +336,9 @@ namespace TALDAVEL.Framework.VCT.Helper
             // value is the second comma-separated item before the next "]", so a tag such as
             // PARAMETER["False_Easting",500000.0] yields 500000.0. If a tag is missing, IndexOf
             // gives -1 and the cut starts near the beginning of the string. The extent is also set
-            // only inside this block.
-            if (!string.IsNullOrEmpty(SpatialReferencestring))
+            // only inside this block, and only a projected system's string is read: a geographic
+            // one keeps the template's head values.
+            if (!string.IsNullOrEmpty(SpatialReferencestring) && SpatialReferencestring.StartsWith("PROJCS["))
             {
                 string starttagxx = "SPHEROID[";
                 int startpos = SpatialReferencestring.IndexOf(starttagxx) + starttagxx.Length;
