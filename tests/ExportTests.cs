@@ -117,9 +117,8 @@ namespace TALDAVEL.Framework.VCT.Tests
         [Fact]
         public void TheSameHelperExportsAgainIntoTheSameFolder()
         {
-            string scan = Path.Combine(TestData.NewFolder(), "scan.txt");
-            File.WriteAllText(scan, "scan");
-            string template = TestData.Vct(text => text.Replace("JZKZD,3", "JZKZD,4").Replace("KZDMC,Char,50", "KZDMC,Char,50\nFJ,Varbin").Replace(",J1", ",J1," + scan).Replace(",J2", ",J2,"));
+            string attached;
+            string template = ImportTests.VctWithVarbin(out attached);
             string mdb = Gdb.Import(template);
             VctVectorData data = new VCTFileConvertHelper().GetVctVectorData(template, true);
             data.VctHead.XZQDM = "110101001";
@@ -131,7 +130,7 @@ namespace TALDAVEL.Framework.VCT.Tests
 
             string[] lines = TestData.Lines(helper.MDBToVCT(mdb, data));
             Assert.Equal(3, Records(Section(lines, "PolygonBegin", "PolygonEnd")).Count);
-            Assert.Contains(lines, l => l.EndsWith(",J1," + Path.Combine(helper.RootPath, "外挂文件", "JZKZD", "scan.txt")));
+            Assert.Contains(lines, l => l.EndsWith(",J1," + Path.Combine(helper.RootPath, "外挂文件", "JZKZD", Path.GetFileName(attached))));
         }
 
         [Fact]

@@ -14,7 +14,7 @@ namespace TALDAVEL.Framework.VCT.Tests
     public class ImportTests
     {
         /// <summary>The test VCT with a VARBIN column on JZKZD naming an existing file.</summary>
-        private static string VctWithVarbin(out string attached)
+        internal static string VctWithVarbin(out string attached)
         {
             string file = Path.Combine(TestData.NewFolder(), "附件.txt");
             File.WriteAllText(file, "attached");
