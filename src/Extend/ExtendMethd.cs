@@ -45,7 +45,8 @@ namespace TALDAVEL.Framework.VCT.Extend
                 return 0;
             double result;
             double.TryParse(value.ToString(), out result);
-            // Values are rounded away from zero, so 1.235 with w = 2 becomes 1.24 and -1.235 -1.24.
+            // Values are rounded away from zero, so with w = 2 1.235 becomes 1.24 and -1.235 becomes
+            // -1.24.
             if (result != 0)
             {
                 result = Math.Round(result, w, MidpointRounding.AwayFromZero);

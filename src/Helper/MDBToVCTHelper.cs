@@ -907,9 +907,9 @@ namespace TALDAVEL.Framework.VCT.Helper
 
                 dsdsdsdvcbvbvbv = dsdsdsdvcbvbvbv.Distinct().ToList();
 
-                // Segments whose LeftFID equals RightFID have the same polygon on both sides. They
-                // are removed from the shared dictionary by length among such segments, which affects every
-                // later polygon that looks up that FID. Because of this shared edit, dicline is
+                // Segments whose LeftFID equals RightFID have the same polygon on both sides. Such
+                // segments of matching length are removed from the shared dictionary, which affects
+                // every later polygon that looks up that FID. Because of this shared edit, dicline is
                 // passed by ref and polygons must be written one by one in cursor order.
                 List<TopoJXEntity> dedsddsdsd = dsdsdsdvcbvbvbv.FindAll(x =>
                 {

@@ -3,8 +3,9 @@ using System.Runtime.InteropServices;
 namespace TALDAVEL.Framework.VCT.Helper
 {
     /// <summary>
-    /// Sequential layout with no packing keeps fields in declaration order so the struct follows the
-    /// binary record: one byte order byte, a four-byte type, then the count and point data.
+    /// Sequential layout with one-byte packing keeps fields in declaration order, with no padding,
+    /// so the struct follows the binary record: one byte order byte, a four-byte type, then the
+    /// count and point data.
     /// </summary>
     [StructLayout(LayoutKind.Sequential, Pack = 1)]
     public struct WKBLineString
