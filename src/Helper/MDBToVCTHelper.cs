@@ -411,7 +411,7 @@ namespace TALDAVEL.Framework.VCT.Helper
                 var FeatureCodetype = vctdata.FeatureCodeTypeList.FirstOrDefault(x => x.AttributeTableName == vctdata.TableStructureList[i].TableName);
                 // Only tables whose first matching feature code is POINT are handled here. Each
                 // matching feature code entry of that type is then read into the same table file.
-                if (FeatureCodetype == null || (int)FeatureCodetype.GeoType != (int)GeoTypeEnum.POINT)
+                if (FeatureCodetype == null || FeatureCodetype.GeoType != GeoTypeEnum.POINT)
                 {
                     continue;
                 }
@@ -427,7 +427,7 @@ namespace TALDAVEL.Framework.VCT.Helper
                 {
                     using (ComReleaser comReleaser = new ComReleaser())
                     {
-                        if ((int)item.GeoType != (int)GeoTypeEnum.POINT)
+                        if (item.GeoType != GeoTypeEnum.POINT)
                         {
                             continue;
                         }
@@ -663,15 +663,15 @@ namespace TALDAVEL.Framework.VCT.Helper
                                     // Only the LineString part is written, and the point count
                                     // comes before the coordinates.
                                     byte[] WKBSource = (byte[])factory.CreateWkbVariantFromGeometry(cFeature.Shape);
-                                    WKBGeometry ws_polygon = WKBConvertor.FromWKB(WKBSource);
+                                    WKBGeometry ws_line = WKBConvertor.FromWKB(WKBSource);
                                     // A feature without LineString points still gets its header
                                     // and the "0" terminator, with no point count.
-                                    if (ws_polygon.LineString.points != null)
+                                    if (ws_line.LineString.points != null)
                                     {
-                                        outsw.WriteLine(ws_polygon.LineString.points.Length);
-                                        for (int k = 0; k < ws_polygon.LineString.points.Length; k++)
+                                        outsw.WriteLine(ws_line.LineString.points.Length);
+                                        for (int k = 0; k < ws_line.LineString.points.Length; k++)
                                         {
-                                            outsw.WriteLine(ws_polygon.LineString.points[k].x.ToString() + "," + ws_polygon.LineString.points[k].y.ToString());
+                                            outsw.WriteLine(ws_line.LineString.points[k].x.ToString() + "," + ws_line.LineString.points[k].y.ToString());
                                         }
                                     }
                                     outsw.WriteLine("0");
@@ -864,17 +864,17 @@ namespace TALDAVEL.Framework.VCT.Helper
                 }
 
 
-                List<TopoJXEntity> dsdsdsdvcbvbvbv = new List<TopoJXEntity>();
+                List<TopoJXEntity> boundarylines = new List<TopoJXEntity>();
                 foreach (var item1 in tempobjids)
                 {
                     if (dicline.ContainsKey(item1))
                     {
-                        dsdsdsdvcbvbvbv.AddRange(dicline[item1]);
+                        boundarylines.AddRange(dicline[item1]);
                     }
                 }
                 // A polygon with no boundary segments produces neither a polygon record nor an
                 // attribute row, and MaxBSM is not advanced for it.
-                if (dsdsdsdvcbvbvbv.Count == 0) return;
+                if (boundarylines.Count == 0) return;
                 GetAttributeTohsb(vctdata, cFeature, vctvarcharsw, tablename, ColumnNameList, hsb);
                 int tempbsm = MaxBSM++;
                 //生成VCT文件
@@ -899,19 +899,19 @@ namespace TALDAVEL.Framework.VCT.Helper
                     }
                     catch (Exception)
                     {
-                        polygonsw.WriteLine(0 + "," + 0);
+                        polygonsw.WriteLine("0,0");
                     }
                 }
 
                 polygonsw.WriteLine("21");
 
-                dsdsdsdvcbvbvbv = dsdsdsdvcbvbvbv.Distinct().ToList();
+                boundarylines = boundarylines.Distinct().ToList();
 
                 // Segments whose LeftFID equals RightFID have the same polygon on both sides. Such
                 // segments of matching length are removed from the shared dictionary, which affects
                 // every later polygon that looks up that FID. Because of this shared edit, dicline is
                 // passed by ref and polygons must be written one by one in cursor order.
-                List<TopoJXEntity> dedsddsdsd = dsdsdsdvcbvbvbv.FindAll(x =>
+                List<TopoJXEntity> cutlines = boundarylines.FindAll(x =>
                 {
                     if (x.LeftFID == x.RightFID)
                     {
@@ -919,28 +919,28 @@ namespace TALDAVEL.Framework.VCT.Helper
                     }
                     return false;
                 });
-                bool isHaveCutLine = (dedsddsdsd != null && dedsddsdsd.Count > 0);
+                bool isHaveCutLine = (cutlines != null && cutlines.Count > 0);
                 if (isHaveCutLine)
                 {
-                    foreach (var deleteTopo in dedsddsdsd)
+                    foreach (var deleteTopo in cutlines)
                     {
                         if (dicline.ContainsKey(deleteTopo.LeftFID))
                             dicline[deleteTopo.LeftFID].RemoveAll(x => x.LeftFID == x.RightFID && x.length == deleteTopo.length);
                     }
 
-                    dsdsdsdvcbvbvbv = new List<TopoJXEntity>();
+                    boundarylines = new List<TopoJXEntity>();
                     foreach (var item1 in tempobjids)
                     {
                         if (dicline.ContainsKey(item1))
                         {
-                            dsdsdsdvcbvbvbv.AddRange(dicline[item1]);
+                            boundarylines.AddRange(dicline[item1]);
                         }
                     }
 
-                    dsdsdsdvcbvbvbv = dsdsdsdvcbvbvbv.Distinct().ToList();
+                    boundarylines = boundarylines.Distinct().ToList();
                 }
 
-                List<int> wrtemp = GetPolygonToLineBSMListByTopoJXList(dsdsdsdvcbvbvbv, tempobjids);
+                List<int> wrtemp = GetPolygonToLineBSMListByTopoJXList(boundarylines, tempobjids);
                 // The count excludes the final ring terminator. For a result of [5,-7,9,0], 3 is
                 // written and the loop emits 5,-7,9 without the trailing 0. Separators between
                 // rings are kept inside the list.
@@ -1028,8 +1028,8 @@ namespace TALDAVEL.Framework.VCT.Helper
                 pentity.TopoJXList = new List<TopoJXEntity>();
                 pentity.TopoJXList.Add(filterflist[0]);
                 // The seed segment's direction flag is flipped here, and each chained segment is
-                // flipped on line 961. The output loop therefore negates ids whose flag ends up
-                // true, which are the segments walked against their digitized direction.
+                // flipped as it is added below. The output loop therefore negates ids whose flag
+                // ends up true, which are the segments walked against their digitized direction.
                 filterflist[0].IsBegin = !filterflist[0].IsBegin;
                 filterflist.Remove(filterflist[0]);
                 while (filterflist.Count > 0)
@@ -1119,22 +1119,22 @@ namespace TALDAVEL.Framework.VCT.Helper
                     {
                         int leftfid = int.Parse((flist[i].get_Value(flist[i].Fields.FindField("LEFT_FID"))).ToTrim());
                         int rightfid = int.Parse(flist[i].get_Value(flist[i].Fields.FindField("RIGHT_FID")).ToTrim());
-                        byte[] WKBSource3 = (byte[])factory.CreateWkbVariantFromGeometry(flist[i].Shape);
-                        WKBGeometry ws_outPolygon = WKBConvertor.FromWKB(WKBSource3);
-                        if (ws_outPolygon.LineString.points != null)
+                        byte[] WKBSource = (byte[])factory.CreateWkbVariantFromGeometry(flist[i].Shape);
+                        WKBGeometry ws_line = WKBConvertor.FromWKB(WKBSource);
+                        if (ws_line.LineString.points != null)
                         {
-                            if (ws_outPolygon.LineString.points.Count(x => Math.Abs(x.x - itempolygon.points[0].x) < 0.001 && Math.Abs(x.y - itempolygon.points[0].y) < 0.001) > 0)
+                            if (ws_line.LineString.points.Count(x => Math.Abs(x.x - itempolygon.points[0].x) < 0.001 && Math.Abs(x.y - itempolygon.points[0].y) < 0.001) > 0)
                             {
                                 if (objectidlist.Count(x => x == rightfid) > 0)
                                 {
                                     bsmlisttemp.Add(int.Parse((flist[i].get_Value(fieldIndex)).ToTrim()));
-                                    newobject.Add(ws_outPolygon.LineString.points[ws_outPolygon.LineString.points.Length - 1]);
+                                    newobject.Add(ws_line.LineString.points[ws_line.LineString.points.Length - 1]);
                                     alreadyfeatures.Add(flist[i]);
                                 }
                                 else
                                 {
                                     bsmlisttemp.Add(int.Parse((flist[i].get_Value(fieldIndex)).ToTrim()) * -1);
-                                    newobject.Add(ws_outPolygon.LineString.points[0]);
+                                    newobject.Add(ws_line.LineString.points[0]);
                                     alreadyfeatures.Add(flist[i]);
                                 }
                                 break;
@@ -1158,20 +1158,20 @@ namespace TALDAVEL.Framework.VCT.Helper
                                 continue;
                             }
                             byte[] WKBSource = (byte[])factory.CreateWkbVariantFromGeometry(itemf.Shape);
-                            WKBGeometry ws_polygon = WKBConvertor.FromWKB(WKBSource);
-                            if (ws_polygon.LineString.points != null)
+                            WKBGeometry ws_line = WKBConvertor.FromWKB(WKBSource);
+                            if (ws_line.LineString.points != null)
                             {
-                                if (Math.Abs(ws_polygon.LineString.points[0].x - newobject[alreadyfeatures.Count - 1].x) < 0.001 && Math.Abs(ws_polygon.LineString.points[0].y - newobject[alreadyfeatures.Count - 1].y) < 0.001)
+                                if (Math.Abs(ws_line.LineString.points[0].x - newobject[alreadyfeatures.Count - 1].x) < 0.001 && Math.Abs(ws_line.LineString.points[0].y - newobject[alreadyfeatures.Count - 1].y) < 0.001)
                                 {
                                     bsmlisttemp.Add(int.Parse((itemf.get_Value(fieldIndex)).ToTrim()));
-                                    newobject.Add(ws_polygon.LineString.points[ws_polygon.LineString.points.Length - 1]);
+                                    newobject.Add(ws_line.LineString.points[ws_line.LineString.points.Length - 1]);
                                     alreadyfeatures.Add(itemf);
                                     break;
                                 }
-                                else if (Math.Abs(ws_polygon.LineString.points[ws_polygon.LineString.points.Length - 1].x - newobject[alreadyfeatures.Count - 1].x) < 0.001 && Math.Abs(ws_polygon.LineString.points[ws_polygon.LineString.points.Length - 1].y - newobject[alreadyfeatures.Count - 1].y) < 0.001)
+                                else if (Math.Abs(ws_line.LineString.points[ws_line.LineString.points.Length - 1].x - newobject[alreadyfeatures.Count - 1].x) < 0.001 && Math.Abs(ws_line.LineString.points[ws_line.LineString.points.Length - 1].y - newobject[alreadyfeatures.Count - 1].y) < 0.001)
                                 {
                                     bsmlisttemp.Add(int.Parse((itemf.get_Value(fieldIndex)).ToTrim()) * -1);
-                                    newobject.Add(ws_polygon.LineString.points[0]);
+                                    newobject.Add(ws_line.LineString.points[0]);
                                     alreadyfeatures.Add(itemf);
                                     break;
                                 }
