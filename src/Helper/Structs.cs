@@ -10,15 +10,15 @@ namespace TALDAVEL.Framework.VCT.Helper
     [StructLayout(LayoutKind.Sequential, Pack = 1)]
     public struct WKBLineString
     {
-        public TALDAVEL.Framework.VCT.Helper.WKBByteOrder byteOrder;
-        public TALDAVEL.Framework.VCT.Helper.WKBGeometryType wkbType;
+        public WKBByteOrder byteOrder;
+        public WKBGeometryType wkbType;
         public uint numPoints;
         /// <summary>
         /// SizeConst = 1 fixes the marshalled array at one element; records holding more points do
         /// not fit this layout and have to be read by offset.
         /// </summary>
         [MarshalAs(UnmanagedType.ByValArray, SizeConst = 1)]
-        public TALDAVEL.Framework.VCT.Helper.Point2D[] points;
+        public Point2D[] points;
     }
 
     /// <summary>
@@ -30,48 +30,48 @@ namespace TALDAVEL.Framework.VCT.Helper
     {
         public uint numPoints;
         [MarshalAs(UnmanagedType.ByValArray, SizeConst = 1)]
-        public TALDAVEL.Framework.VCT.Helper.Point2D[] points;
+        public Point2D[] points;
     }
 
     [StructLayout(LayoutKind.Sequential, Pack = 1)]
     public struct WKBMultiLineString
     {
-        public TALDAVEL.Framework.VCT.Helper.WKBByteOrder byteOrder;
-        public TALDAVEL.Framework.VCT.Helper.WKBGeometryType wkbType;
+        public WKBByteOrder byteOrder;
+        public WKBGeometryType wkbType;
         public uint num_wkbLineStrings;
         /// <summary>
         /// Each nested line string repeats its own byte order and type header, so elements sit at
         /// variable offsets and are not a flat array.
         /// </summary>
         [MarshalAs(UnmanagedType.ByValArray, SizeConst = 1)]
-        public TALDAVEL.Framework.VCT.Helper.WKBLineString[] wkbLineStrings;
+        public WKBLineString[] wkbLineStrings;
     }
 
     [StructLayout(LayoutKind.Sequential, Pack = 1)]
     public struct WKBMultiPoint
     {
-        public TALDAVEL.Framework.VCT.Helper.WKBByteOrder byteOrder;
-        public TALDAVEL.Framework.VCT.Helper.WKBGeometryType wkbType;
+        public WKBByteOrder byteOrder;
+        public WKBGeometryType wkbType;
         public uint num_wkbPoints;
         [MarshalAs(UnmanagedType.ByValArray, SizeConst = 1)]
-        public TALDAVEL.Framework.VCT.Helper.WKBPoint[] wkbPoints;
+        public WKBPoint[] wkbPoints;
     }
 
     [StructLayout(LayoutKind.Sequential, Pack = 1)]
     public struct WKBMultiPolygon
     {
-        public TALDAVEL.Framework.VCT.Helper.WKBByteOrder byteOrder;
-        public TALDAVEL.Framework.VCT.Helper.WKBGeometryType wkbType;
+        public WKBByteOrder byteOrder;
+        public WKBGeometryType wkbType;
         public uint num_wkbPolygons;
         [MarshalAs(UnmanagedType.ByValArray, SizeConst = 1)]
-        public TALDAVEL.Framework.VCT.Helper.WKBPolygon[] wkbPolygons;
+        public WKBPolygon[] wkbPolygons;
     }
 
     [StructLayout(LayoutKind.Sequential, Pack = 1)]
     public struct WKBObject
     {
-        public TALDAVEL.Framework.VCT.Helper.WKBByteOrder byteOrder;
-        public TALDAVEL.Framework.VCT.Helper.WKBGeometryType wkbType;
+        public WKBByteOrder byteOrder;
+        public WKBGeometryType wkbType;
         /// <summary>
         /// This private array has no MarshalAs attribute, so it is marshalled as a reference rather
         /// than inline bytes.
@@ -82,34 +82,34 @@ namespace TALDAVEL.Framework.VCT.Helper
     [StructLayout(LayoutKind.Sequential, Pack = 1)]
     public struct WKBPoint
     {
-        public TALDAVEL.Framework.VCT.Helper.WKBByteOrder byteOrder;
-        public TALDAVEL.Framework.VCT.Helper.WKBGeometryType wkbType;
-        public TALDAVEL.Framework.VCT.Helper.Point2D point;
+        public WKBByteOrder byteOrder;
+        public WKBGeometryType wkbType;
+        public Point2D point;
         private int[] Marshaling;
     }
 
     [StructLayout(LayoutKind.Sequential, Pack = 1)]
     public struct WKBPolygon
     {
-        public TALDAVEL.Framework.VCT.Helper.WKBByteOrder byteOrder;
-        public TALDAVEL.Framework.VCT.Helper.WKBGeometryType wkbType;
+        public WKBByteOrder byteOrder;
+        public WKBGeometryType wkbType;
         public uint numRings;
         /// <summary>
         /// Only one ring is described inline; any further rings follow the first one in the byte
         /// stream at offsets that depend on its point count.
         /// </summary>
         [MarshalAs(UnmanagedType.ByValArray, SizeConst = 1)]
-        public TALDAVEL.Framework.VCT.Helper.LinearRing[] rings;
+        public LinearRing[] rings;
     }
 
     [StructLayout(LayoutKind.Sequential, Pack = 1)]
     public struct WKBGeometryCollection
     {
-        public TALDAVEL.Framework.VCT.Helper.WKBByteOrder byteOrder;
-        public TALDAVEL.Framework.VCT.Helper.WKBGeometryType wkbType;
+        public WKBByteOrder byteOrder;
+        public WKBGeometryType wkbType;
         public uint num_wkbGeometries;
         [MarshalAs(UnmanagedType.ByValArray, SizeConst = 1)]
-        public TALDAVEL.Framework.VCT.Helper.WKBGeometry[] wkbGeometries;
+        public WKBGeometry[] wkbGeometries;
     }
 
     /// <summary>
