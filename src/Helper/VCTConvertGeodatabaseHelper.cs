@@ -524,7 +524,7 @@ namespace TALDAVEL.Framework.VCT.Helper
         }
         private string GetReplaceDH(string inputstr)
         {
-            return inputstr.Replace("&", (",").ToString());
+            return inputstr.Replace("&", ",");
         }
 
 
@@ -938,8 +938,8 @@ namespace TALDAVEL.Framework.VCT.Helper
         {
             IGeometry geometry;
 
-            int num = wkb.GetLength(0);
-            factory.CreateGeometryFromWkbVariant(wkb, out geometry, out num);
+            int byteCount;
+            factory.CreateGeometryFromWkbVariant(wkb, out geometry, out byteCount);
             return geometry;
 
 
@@ -970,8 +970,8 @@ namespace TALDAVEL.Framework.VCT.Helper
                         //只获取第一个点
                         string[] splits = geo[2].Split(',');
                         ArrayList pByteArray = new ArrayList();
-                        pByteArray.Add((byte)1);
-                        pByteArray.AddRange(System.BitConverter.GetBytes((int)1));//点的类型
+                        pByteArray.Add((byte)WKBByteOrder.wkbNDR);
+                        pByteArray.AddRange(System.BitConverter.GetBytes((uint)WKBGeometryType.wkbPoint));//点的类型
                         pByteArray.AddRange(System.BitConverter.GetBytes(Double.Parse(splits[0])));
                         pByteArray.AddRange(System.BitConverter.GetBytes(Double.Parse(splits[1])));
                         return (byte[])pByteArray.ToArray(typeof(byte));
@@ -1015,9 +1015,9 @@ namespace TALDAVEL.Framework.VCT.Helper
                     TemByteArray.AddRange(System.BitConverter.GetBytes(Double.Parse(splits[1])));
                 }
                 ArrayList pByteArray = new ArrayList();
-                pByteArray.Add((byte)1);
-                pByteArray.AddRange(System.BitConverter.GetBytes((int)2));//线的类型
-                pByteArray.AddRange(System.BitConverter.GetBytes((int)TemByteArray.Count / 16));
+                pByteArray.Add((byte)WKBByteOrder.wkbNDR);
+                pByteArray.AddRange(System.BitConverter.GetBytes((uint)WKBGeometryType.wkbLineString));//线的类型
+                pByteArray.AddRange(System.BitConverter.GetBytes(TemByteArray.Count / 16));
                 pByteArray.AddRange(TemByteArray);
                 //创建线几何图形
                 return (byte[])pByteArray.ToArray(typeof(byte));
@@ -1157,13 +1157,13 @@ namespace TALDAVEL.Framework.VCT.Helper
                         if (resultlist.Count>0)
                         {
                             ArrayList pByteArray = new ArrayList();
-                            pByteArray.Add((byte)1);
-                            pByteArray.AddRange(System.BitConverter.GetBytes((int)3));//面的类型
-                            pByteArray.AddRange(System.BitConverter.GetBytes((int)resultlist.Count));
+                            pByteArray.Add((byte)WKBByteOrder.wkbNDR);
+                            pByteArray.AddRange(System.BitConverter.GetBytes((uint)WKBGeometryType.wkbPolygon));//面的类型
+                            pByteArray.AddRange(System.BitConverter.GetBytes(resultlist.Count));
 
                             foreach (var pt in resultlist)
                             {
-                                pByteArray.AddRange(System.BitConverter.GetBytes((int)pt.Count / 16));
+                                pByteArray.AddRange(System.BitConverter.GetBytes(pt.Count / 16));
                                 pByteArray.AddRange(pt);
                             }
                             
@@ -1235,8 +1235,8 @@ namespace TALDAVEL.Framework.VCT.Helper
             }
             string[] geo = dicannoation["POINT"].ToString().Split(new char[] { ',' });
             ArrayList pByteArray = new ArrayList();
-            pByteArray.Add((byte)1);
-            pByteArray.AddRange(System.BitConverter.GetBytes((int)1));//只有一个点（文字注记）
+            pByteArray.Add((byte)WKBByteOrder.wkbNDR);
+            pByteArray.AddRange(System.BitConverter.GetBytes((uint)WKBGeometryType.wkbPoint));//只有一个点（文字注记）
             pByteArray.AddRange(System.BitConverter.GetBytes(Double.Parse(geo[0])));
             pByteArray.AddRange(System.BitConverter.GetBytes(Double.Parse(geo[1])));
 
@@ -1275,8 +1275,8 @@ namespace TALDAVEL.Framework.VCT.Helper
             }
 
             ArrayList pByteArray = new ArrayList();
-            pByteArray.Add((byte)1);
-            pByteArray.AddRange(System.BitConverter.GetBytes((int)1));//只有一个点（文字注记）
+            pByteArray.Add((byte)WKBByteOrder.wkbNDR);
+            pByteArray.AddRange(System.BitConverter.GetBytes((uint)WKBGeometryType.wkbPoint));//只有一个点（文字注记）
             pByteArray.AddRange(System.BitConverter.GetBytes(Double.Parse(dic["ZJDZXJXZB"])));
             pByteArray.AddRange(System.BitConverter.GetBytes(Double.Parse(dic["ZJDZXJYZB"])));
 
@@ -1387,7 +1387,7 @@ namespace TALDAVEL.Framework.VCT.Helper
             pTextSymbol.Color = ColorCustom(int.Parse(sz[0]), int.Parse(sz[1]), int.Parse(sz[2]));
             //获取字体，斜体，下划线
             stdole.IFontDisp pFontDisp = GetIFontDisp(UNDERLINE > 0, fontname);
-            pFontDisp.Bold = ANNOWEIGHT > (400);
+            pFontDisp.Bold = ANNOWEIGHT > 400;
             pFontDisp.Italic = ANNOSTYLE > 0;
             pFontDisp.Strikethrough = ANNOSTRIKE > 0;
             pTextSymbol.Font = pFontDisp;
@@ -1501,7 +1501,7 @@ namespace TALDAVEL.Framework.VCT.Helper
             pTextSymbol.Color = ColorCustom(int.Parse(sz[0]), int.Parse(sz[1]), int.Parse(sz[2]));
             //获取字体，下划线
             stdole.IFontDisp pFontDisp = GetIFontDisp(ANNOSTYLE > 0, fontname);
-            pFontDisp.Bold = ANNOWEIGHT > (400);
+            pFontDisp.Bold = ANNOWEIGHT > 400;
             pTextSymbol.Font = pFontDisp;
             //旋转角度
             pTextSymbol.Angle = (180 / Math.PI) * angle;
@@ -2052,12 +2052,12 @@ namespace TALDAVEL.Framework.VCT.Helper
             prj = prj.Replace("'", "\"").Replace("高斯-克吕格投影", "GAUSS_KRUGER");
 
 
-            int num;
+            int bytesRead;
             ISpatialReference pSref ;
             pSref = new SpatialReferenceEnvironmentClass().CreateProjectedCoordinateSystem(4525);
 
             //由坐标系字符串创建空间参考
-            spatialReferenceFactory.CreateESRISpatialReference(prj, out pSref, out num);
+            spatialReferenceFactory.CreateESRISpatialReference(prj, out pSref, out bytesRead);
 
 
             bool needConfigHighPrecision = false;
@@ -2116,7 +2116,7 @@ namespace TALDAVEL.Framework.VCT.Helper
                fieldchecker.ValidateWorkspace = pFeatureWorkSpace as IWorkspace;
                fieldchecker.Validate(fields, out fldErr, out validatedFields);
 
-              ITable Table = pFeatureWorkSpace.CreateTable(vctTableStructureEntity.TableName, validatedFields, pCLSID, null, "");
+              pFeatureWorkSpace.CreateTable(vctTableStructureEntity.TableName, validatedFields, pCLSID, null, "");
 
 
             }
@@ -2405,7 +2405,7 @@ namespace TALDAVEL.Framework.VCT.Helper
             fs.Read(bts, 0, bts.Length); 
             fs.Position=currenpositon;
 
-            string varchar=  RegexReplace( Encoding.GetEncoding("gb2312").GetString( bts)).TrimEnd(new char[]{});
+            string varchar=  RegexReplace( Encoding.GetEncoding("gb2312").GetString( bts)).TrimEnd();
             return varchar;
         }
 
@@ -2424,10 +2424,10 @@ namespace TALDAVEL.Framework.VCT.Helper
                 for (int j = 0; j < i; j++)
                 {
                     //按照换行读取
-                    if (buffer[j] == (byte)10)
+                    if (buffer[j] == '\n')
                     {
                         //回车
-                        if ((j > 0) && (buffer[j - 1] == (byte)13))
+                        if ((j > 0) && (buffer[j - 1] == '\r'))
                         {
                             //去掉回车符号
                             linebyte.RemoveAt(linebyte.Count-1);
@@ -2441,7 +2441,7 @@ namespace TALDAVEL.Framework.VCT.Helper
                         lineCount--;
                         if (lineCount==0)
                         {
-                             fs.Seek((long)(j- i+1),SeekOrigin.Current);
+                             fs.Seek(j- i+1,SeekOrigin.Current);
                              break;
                         }
                     }
@@ -2471,10 +2471,10 @@ namespace TALDAVEL.Framework.VCT.Helper
                 for (int j = 0; j < i; j++)
                 {
                     //按照换行读取
-                    if (buffer[j] == (byte)10)
+                    if (buffer[j] == '\n')
                     {
                         //回车
-                        if ((j > 0) && (buffer[j - 1] == (byte)13))
+                        if ((j > 0) && (buffer[j - 1] == '\r'))
                         {
                             //去掉回车符号
                             linebyte.RemoveAt(linebyte.Count - 1);
@@ -2503,7 +2503,7 @@ namespace TALDAVEL.Framework.VCT.Helper
                         {
                             flag = true;
                           //控制文件流指针
-                            fs.Seek((long)(j - i + 1), SeekOrigin.Current);
+                            fs.Seek(j - i + 1, SeekOrigin.Current);
                             break;
                         }
                     }
@@ -2518,7 +2518,7 @@ namespace TALDAVEL.Framework.VCT.Helper
 
         public string GetStrByByteArry(byte[] buffer)
         {
-            return Encoding.GetEncoding("gb2312").GetString(buffer.ToArray()).Trim();
+            return Encoding.GetEncoding("gb2312").GetString(buffer).Trim();
         }
 
         #endregion
