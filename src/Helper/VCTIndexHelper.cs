@@ -583,14 +583,14 @@ namespace TALDAVEL.Framework.VCT.Helper
                     // Reading one byte at a time keeps the stream Position exactly at the start of
                     // the next line, which the recorded offsets rely on. A buffered reader would
                     // move it further ahead.
-                    var b2 = stream.ReadByte();
+                    var b = stream.ReadByte();
                     // 文件结束
-                    if (b2 == -1)
+                    if (b == -1)
                     {
                         break;
                     }
                     // 换行符
-                    if (b2 == '\n')
+                    if (b == '\n')
                     {
                         // 去除 \r
                         if (bytes.Count > 0 && bytes[bytes.Count - 1] == '\r')
@@ -599,7 +599,7 @@ namespace TALDAVEL.Framework.VCT.Helper
                         }
                         break;
                     }
-                    bytes.Add((byte)b2);
+                    bytes.Add((byte)b);
                 }
                 return Encoding.GetEncoding("gb2312").GetString(bytes.ToArray());
             }
